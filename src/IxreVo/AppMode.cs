@@ -1,0 +1,10 @@
+namespace IxreVo
+{
+    public enum AppMode
+    {
+        Parts,
+        Employees,
+        WorkCenters,
+        Jobs,
+    }
+}

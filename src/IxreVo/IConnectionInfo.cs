@@ -1,0 +1,10 @@
+namespace IxreVo
+{
+    /// <summary>
+    /// Returns the current Wi-Fi SSID as reported by the platform implementation.
+    /// </summary>
+    public interface IConnectionInfo
+    {
+        string GetCurrentWiFiSSID();
+    }
+}

@@ -1,0 +1,10 @@
+namespace IxreVo
+{
+    /// <summary>
+    /// Receives the scanned result as a string.
+    /// </summary>
+    public interface IScanResultHandler
+    {
+        void HandleScanResult(string result);
+    }
+}
