@@ -1,7 +1,3 @@
-using FendaVik.Models;
-using Rg.Plugins.Popup.Extensions;
-using FendaVik.ViewModels;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 
 namespace FendaVik

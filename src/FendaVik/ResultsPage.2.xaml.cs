@@ -1,14 +1,12 @@
 using IxreVo;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
-using Syncfusion.SfRangeSlider.XForms;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static IxreVo.AppEnums;
 
 namespace FendaVik
 {

@@ -1,8 +1,4 @@
 using SkiaSharp;
-using SkiaSharp.Extended.Svg;
-using SkiaSharp.Views.Forms;
-using Syncfusion.ListView.XForms;
-using Syncfusion.SfRangeSlider.XForms;
 using IxreVo;
 using System;
 using System.Collections.Generic;

@@ -1,11 +1,8 @@
-using FendaVik.Classes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FendaVik.Classes.Enums;
 
 namespace FendaVik
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResultsPage : ContentPage
     {
         public ResultsPage()

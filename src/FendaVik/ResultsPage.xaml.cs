@@ -12,7 +12,6 @@ using Syncfusion.SfRangeSlider.XForms;
 using Rg.Plugins.Popup.Services;
 using System.Diagnostics;
 using System.Net.Http;
-using ZXing.Net.Mobile.Forms;
 using Newtonsoft.Json;
 using System.Timers;
 using IxreVo;

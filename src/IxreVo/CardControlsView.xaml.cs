@@ -1,7 +1,4 @@
-using IxreVo.CarrierCheck;
-using IxreVo.Utils;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfRangeSlider.XForms;

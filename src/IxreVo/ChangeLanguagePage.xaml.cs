@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using static IxreVo.AppData;
 
 namespace IxreVo
 {

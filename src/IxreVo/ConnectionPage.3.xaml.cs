@@ -1,13 +1,10 @@
 namespace IxreVo
 {
     using System.Linq;
-    using SQLite;
     using Syncfusion.ListView.XForms;
-    using Syncfusion.SfBusyIndicator.XForms;
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using ZXing.Mobile;
 
     /// <summary>
     /// Connection page class

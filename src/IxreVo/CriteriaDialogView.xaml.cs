@@ -2,7 +2,6 @@ using FendaVik;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -1,7 +1,5 @@
 using System;
 using IxreVo;
-using IxreVo.Resources.Localization;
-using Rg.Plugins.Popup.Extensions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System.Linq;
 using System.CodeDom.Compiler;

@@ -1,5 +1,4 @@
 using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;

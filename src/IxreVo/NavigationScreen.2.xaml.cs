@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Syncfusion.SfPdfViewer.XForms;
 using FendaVik;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
@@ -12,7 +11,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Rg.Plugins.Popup.Pages;
 
 namespace IxreVo
 {

@@ -6,8 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FendaVik;
 using Rg.Plugins.Popup.Services;
-using Plugin.Permissions.Abstractions;
-using Plugin.Permissions;
 using Newtonsoft.Json.Linq;
 
 namespace IxreVo

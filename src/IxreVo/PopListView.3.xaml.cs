@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace IxreVo
 {
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class PopListView : ContentView, INotifyPropertyChanged
   {
     /// <summary>

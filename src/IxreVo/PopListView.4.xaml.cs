@@ -1,6 +1,3 @@
-using Rg.Plugins.Popup.Extensions;
-using Rg.Plugins.Popup.Pages;
-using Syncfusion.ListView.XForms;
 using System.ComponentModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -8,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace IxreVo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopListView : ContentView, INotifyPropertyChanged
     {
         public PopListView()

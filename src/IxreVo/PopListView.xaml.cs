@@ -1,10 +1,8 @@
-using Rg.Plugins.Popup.Pages;
 using Syncfusion.SfRangeSlider.XForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.ListView.XForms;
-using Syncfusion.Licensing;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

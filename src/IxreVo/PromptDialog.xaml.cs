@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FendaVik.AppCode.PrintingAndPayment.PaymentDetails;
 
 namespace IxreVo
 {
