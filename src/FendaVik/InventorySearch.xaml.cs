@@ -362,7 +362,7 @@ namespace FendaVik
 
             ShowHideBusy(true);
 
-            IxreVo.ScanDialogView scanDialogView = new IxreVo.ScanDialogView(useKeyboardOptions: false)
+            IxreVo.ScanDialogView scanDialogView = new IxreVo.ScanDialogView(QR: false)
             {
                 WidthRequest = this.Width
             };
@@ -524,6 +524,7 @@ namespace FendaVik
                 {
                     notFired = false;
                     CriteriaLayout.Children.Remove(criterion);
+                    this.currentCriteria.Remove(criterion.type);
                     this.ClearAllFrame.IsVisible = CriteriaLayout.Children.Count > 1;
                     this.Filters.IsVisible = CriteriaLayout.Children.Count == 0 ? false : true;
                 }
@@ -545,6 +546,7 @@ namespace FendaVik
             {
                 CriteriaLayout.Children.RemoveAt(0);
             }
+            currentCriteria = new List<IxreVo.SearchCriteria>();
             Filters.IsVisible = false;
             this.ClearAllFrame.IsVisible = false;
             this.InputTransparent = false;
@@ -642,7 +644,7 @@ namespace FendaVik
             InputTransparent = true;
 
             IxreVo.OptionsView content = new IxreVo.OptionsView(new List<string>() { "Part Number ID", "Part Number", "Tag Number" },
-                information: null,title: IxreVo.Languages.SelectScanType);
+                textColors: null,title: IxreVo.Languages.SelectScanType);
 
             IxreVo.PopupDialog<string> popup = new IxreVo.PopupDialog<string>(content, allowExitOnClick: false, showCloseButton: false, customCloseText: "");
 

@@ -233,7 +233,7 @@ namespace FendaVik
             if (response == null) { return false; }
             if (response.HasPrompts)
             {
-                response = await HandlePrompts(response, Service.Validate<MFGCustomDict>, ValidationParameters);
+                response = await HandlePrompts(response, Service.Validate<ServerResponse<MFGCustomDict>>, ValidationParameters);
             }
             else if (response.HasError)
             {
@@ -270,7 +270,7 @@ namespace FendaVik
                     if (response == null) { return false; }
                     if (response.HasPrompts)
                     {
-                        response = await HandlePrompts(response, Service.Process<MFGCustomDict>, ValidationParameters);
+                        response = await HandlePrompts(response, Service.Process<ServerResponse<MFGCustomDict>>, ValidationParameters);
                     }
                     else if (response.HasError)
                     {
@@ -344,7 +344,7 @@ namespace FendaVik
             await PopupNavigation.Instance.PopAsync(true);
             return promptResponse;
         }
-        public async Task<ServerResponse<T>> HandlePrompts<T>(ServerResponse<T> response, TypedRequestFunction<T> requestFunction,params object[] functionArgs)
+        public async Task<ServerResponse<T>> HandlePrompts<T>(ServerResponse<T> response, TypedRequestFunction<ServerResponse<T>> requestFunction,params object[] functionArgs)
         {
             string promptResponse = string.Empty;
             ServerResponse<T> result = new ServerResponse<T>();
@@ -365,7 +365,7 @@ namespace FendaVik
                 var chosenprompt = prompt.Responses.First(x => x.ResponseText == promptResponse);
                 newAnswers.Add(new PromptAnswer(prompt.PromptID, chosenprompt.ResponseID));
                 args["promptAnswers"] = newAnswers;
-                result = await rootPage.TryCatch(Service.Validate<ServerResponse<T>>, args);
+                result = await rootPage.TryCatch(requestFunction, args);
             }
             return result;
         }

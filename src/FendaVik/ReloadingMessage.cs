@@ -7,6 +7,7 @@ namespace FendaVik
     {
         PostUpload,
         OrientationSwitch,
-        Search
+        Search,
+        SingleRowDataReloading
     }
 }

@@ -17,7 +17,7 @@ namespace FendaVik
             if (invSearchResults != null && invSearchResults.Count > 0)
             {
                 NoResults.IsVisible = false;
-                scrollbar.IsVisible = true;
+                scrollbar.IsVisible = invSearchResults.Count > 30;
                 // Past 30 results the separate scrollbar is used, with a range of -100 to 0. The
                 // negative right margin pulls the list under it, so this margin and the range must
                 // change together.

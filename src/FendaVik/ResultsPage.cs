@@ -8,8 +8,12 @@ namespace FendaVik
 {
 	public partial class ResultsPage : global::Xamarin.Forms.ContentPage
 	{
+		private DataTemplate templatePortrait;
+
 		private sealed partial class hz
 		{
+			internal ResultsPage root;
+
 			/// <summary>
 			/// Builds one result card. Each call returns a fresh ViewCell, so every list item gets
 			/// its own views and tap handler.

@@ -158,6 +158,7 @@ namespace IxreVo
 
 
 			EntryNoKeyboard.Focused += ShowDatasourceOptions;
+			Database.TextChanged += (sender, e) => Common_TextChanged(sender, e);
 			if (Application.Current.Properties.ContainsKey("Server"))
 			{
 				Server.FieldValue = Application.Current.Properties["Server"] as string;

@@ -192,7 +192,7 @@ namespace IxreVo
             {
                 button = buttonText;
             }
-            MessageDialog dialog = new MessageDialog(message: preamble + " " + message, title: "", buttonText: button, type: MessageDialog.DialogType.Okay);
+            MessageDialog dialog = new MessageDialog(messageText: preamble + " " + message, closeButtonText: button, dialogType: MessageDialog.DialogType.Okay);
             PopupDialog<string> popup = new PopupDialog<string>(dialog, false, false, "ErrorDialog");
             dialog.CloseButtonEventHandler += (_sender, obj) =>
             {

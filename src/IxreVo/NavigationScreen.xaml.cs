@@ -72,6 +72,12 @@ namespace IxreVo
                 }
             }
 
+            if (stopOnAppearing)
+            {
+                stopOnAppearing = false;
+                return;
+            }
+
             if (Application.Current.Properties.ContainsKey("EulaAccepted") && (bool)Application.Current.Properties["EulaAccepted"] == true)
             {
                 if (!string.IsNullOrEmpty(data.Server) && !string.IsNullOrEmpty(data.Database) && !string.IsNullOrEmpty(data.UserName) && !string.IsNullOrEmpty(data.Password))
@@ -262,7 +268,7 @@ namespace IxreVo
         {
             bool result = false;
             MfgAdjustmentServiceManagerData serviceData = appdata.GetMFGServiceManagerData();
-            var optionsView = new OptionsView(options: companyList.Select(x => x.Name).ToList(), message: Languages.SelectACompany);
+            var optionsView = new OptionsView(options: companyList.Select(x => x.Name).ToList(), title: Languages.SelectACompany);
             PopupDialog<string> popup = new PopupDialog<string>(optionsView);
             popup.BackgroundColor = Color.White;
             appdata.CurrentCompany = string.Empty;
@@ -282,7 +288,7 @@ namespace IxreVo
             {
                 serviceData = await LoginToCompany(serviceData, selectedCompany);
                 appdata.SelectedCompany = selectedCompany;
-                result = true;
+                result = serviceData != null;
             }
             return result;
         }

@@ -7,6 +7,7 @@ namespace IxreVo
     {
         IsSpecifyAnswerPrompt,
         IsUserCheckboxPrompt,
-        IsUserInputPrompt
+        IsUserInputPrompt,
+        IsMessageOptionsPrompt
     }
 }
