@@ -8,6 +8,7 @@ using SkiaSharp.Views.Forms;
 using SkiaSharp;
 using Xamarin.Essentials;
 using System.Text;
+using FendaVik;
 using Xamarin.Forms.PlatformConfiguration;
 using Point = Xamarin.Forms.Point;
 
