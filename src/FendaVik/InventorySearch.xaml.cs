@@ -26,7 +26,7 @@ namespace FendaVik
             }
         }
 
-        MfgAdjustmentServiceManager Service
+        IxreVo.MfgAdjustmentServiceManager Service
         {
             get
             {

@@ -106,7 +106,7 @@ namespace FendaVik
 					HorizontalOptions = LayoutOptions.End,
 					BackgroundColor = Color.Transparent
 				};
-				chevronSvg.SetValue(Layout.PaddingProperty, new Thickness(10.0, 0.0, 0.0, 0.0));
+				chevronSvg.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(10.0, 0.0, 0.0, 0.0));
 				chevronSvg.SetValue(SVG.SVGImageNameProperty, "FendaVik.Assets.Common.chevron-right.svg");
 				grid.Children.Add(chevronSvg);
 

@@ -38,7 +38,7 @@ namespace IxreVo
 				 
 				if (await ProcessEula(sender)) { return; }
 
-				if (HasMatch(data.Server, "https://") || data.allowInsecureConnection)
+				if (Utilities.HasMatch(data.Server, "https://") || data.allowInsecureConnection)
 				{
 					mdata = data.GetMFGServiceManagerData();
 					Service.SetServiceManagerData(mdata);
@@ -249,7 +249,7 @@ namespace IxreVo
 		private void SaveConnectionInfo(Dictionary<string, dynamic> info)
 		{
 			AppData data = (AppData)BindingContext;
-			if (HasValueFor<string>(info, "result"))
+			if (Utilities.HasValueFor<string>(info, "result"))
 			{
 				string returnResult = info["result"];
 				Application.Current.Properties["Server"] = data.Server.Trim();

@@ -1,0 +1,39 @@
+using Xamarin.Forms;
+
+namespace IxreVo
+{
+    /// <summary>
+    /// A round SVGImageButton: Diameter sets its size and rounds its corners to a circle.
+    /// </summary>
+    public class CircleSVGImageButton : SVGImageButton
+    {
+        public CircleSVGImageButton()
+        {
+            Diameter = 40;
+        }
+
+        public double Diameter
+        {
+            get => WidthRequest;
+            set
+            {
+                WidthRequest = HeightRequest = value;
+                CornerRadius = (float)value / 2;
+            }
+        }
+
+        /// <summary>
+        /// Unlike SVGImageButton's, a name set here after the button is placed reaches its image.
+        /// </summary>
+        public new string SVGImageName
+        {
+            get => base.SVGImageName;
+            set
+            {
+                SetValue(SVGImageNameProperty, value);
+                SVG.SVGImageName = value;
+                RedrawSVG();
+            }
+        }
+    }
+}

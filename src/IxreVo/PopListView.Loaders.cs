@@ -1,0 +1,53 @@
+using Xamarin.Forms;
+
+namespace IxreVo
+{
+    /// <summary>
+    /// The cell loaders of PopListView's four templates, each handing on to the card builder of
+    /// its layout.
+    /// </summary>
+    public partial class PopListView
+    {
+        sealed class TagNumberSearchTemplateLoader
+        {
+            public PopListView root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate() => root.LoadItemTemplate();
+        }
+
+        sealed class TagNumberSearchSelectedTemplateLoader
+        {
+            public PopListView root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate() => new ItemTemplateLoader().LoadDataTemplate();
+        }
+
+        sealed class RequirementListSelectedTemplateLoader
+        {
+            public PopListView root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate() => CreatePartItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// The part card of the selected form, on the alternating row colours of the unselected
+        /// tag-number card.
+        /// </summary>
+        sealed class RequirementListTemplateLoader
+        {
+            public PopListView root;
+            public object[] parentValues;
+
+            public object LoadDataTemplate()
+            {
+                var cell = (ViewCell)CreatePartItemTemplate().CreateContent();
+                cell.View.SetBinding(VisualElement.BackgroundColorProperty,
+                    new Binding(".", converter: root.FindConverter("BackgroundAlt"), converterParameter: root.PopupList));
+                return cell;
+            }
+        }
+    }
+}
