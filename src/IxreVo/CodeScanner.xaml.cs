@@ -188,8 +188,8 @@ namespace IxreVo
 
         private bool IsPortrait()
         {
-            var DisplayWidth = DeviceDisplay.MainDisplayInfo.Width;
-            var DisplayHeught = DeviceDisplay.MainDisplayInfo.Height;
+            var DisplayWidth = Device.Info.ScaledScreenSize.Width;
+            var DisplayHeught = Device.Info.ScaledScreenSize.Height;
             if (DisplayWidth < DisplayHeught)
                 return true;
             else
