@@ -627,7 +627,10 @@ namespace DeviceStub
                 touch();
                 return;
             }
-            if (element.Descendants().OfType<InputView>().FirstOrDefault(x => Visible(x)) is InputView field && field.IsEnabled)
+            // A touch on a container lands on what it holds.
+            if (list == null && element.Descendants().OfType<View>().FirstOrDefault(x => Visible(x) && Touchable(x) && Handler(x, null, null) != null) is View inner)
+                Press(inner);
+            else if (element.Descendants().OfType<InputView>().FirstOrDefault(x => Visible(x)) is InputView field && field.IsEnabled)
                 SetFocus(field, true);
             else
                 throw new PhoneException(NameOf(element) + " does nothing when tapped");
