@@ -117,6 +117,7 @@ namespace FendaVik
                     fontSize = 13
                 };
             }
+            if (Application.Current.Properties.ContainsKey("cardOrientation")) cardControlsObject.template = Convert.ToBoolean(Application.Current.Properties["cardOrientation"] as string); //vertical or horizontal cards
             //theme
             if (Application.Current.Properties.ContainsKey("theme")) switchTheme = Convert.ToBoolean(Application.Current.Properties["theme"] as string); //theme
             listView.ItemAppearing += ListView_ItemAppearing; //loading

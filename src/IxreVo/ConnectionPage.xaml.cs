@@ -34,8 +34,7 @@ namespace IxreVo
 			try
 			{
 				AppData data = (AppData)BindingContext;
-
-				 
+				Service.SetServiceManagerData(data.GetMFGServiceManagerData());
 				if (await ProcessEula(sender)) { return; }
 
 				if (Utilities.HasMatch(data.Server, "https://") || data.allowInsecureConnection)

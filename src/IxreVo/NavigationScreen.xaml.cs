@@ -52,6 +52,9 @@ namespace IxreVo
                         data.UserName = data.UserName.Trim();
                     }
 
+                    if (Application.Current.Properties.ContainsKey("Terminal"))
+                        data.Terminal = Application.Current.Properties["Terminal"] as string;
+
                     if (Application.Current.Properties.ContainsKey("PlainTextPassword"))
                         data.Password = Application.Current.Properties["PlainTextPassword"] as string;
 
@@ -193,7 +196,7 @@ namespace IxreVo
                 }
                 else
                 {
-                    await HandleError(Languages.SessionTokenError);
+                    await HandleError(Languages.SessionTokenError, logout: false);
                 }
             }
         }
@@ -300,7 +303,7 @@ namespace IxreVo
             if (loginToCompanyResult.ContainsKey("ErrorMessage") && !string.IsNullOrEmpty(loginToCompanyResult["ErrorMessage"]))
             {
                 string msg = loginToCompanyResult["ErrorMessage"];
-                await HandleError("Unable to Login: " + msg);
+                await HandleError("Unable to Login: " + msg, logout: false);
                 return null;
             }
             else

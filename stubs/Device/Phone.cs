@@ -77,6 +77,8 @@ namespace DeviceStub
                 PopupNavigation.Instance.PopAllAsync(false).Wait();
             active = this;
             Device.PlatformServices = new PlatformServices(Loop, () => { App?.SendSleep(); Closed = true; });
+            // Xamarin.Forms keeps the first animation clock it is given: this phone's animations tick on its own loop.
+            typeof(Ticker).GetProperty(nameof(Ticker.Default)).SetValue(null, Device.PlatformServices.CreateTicker());
             Device.Info = new ScreenInfo(Settings.Width, Settings.Height);
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
@@ -441,6 +443,9 @@ namespace DeviceStub
         static IEnumerable<Element> Children(Element element)
         {
             var children = ((IElementController)element).LogicalChildren.ToList();
+            // A plain list view shows its rows: the views of its cells.
+            if (element is ListView rows)
+                children = rows.TemplatedItems.OfType<ViewCell>().Select(x => (Element)x.View).ToList();
             return children.OrderBy(c => c is VisualElement v && v.Width >= 0 ? Math.Round(v.Y) : 0).ThenBy(c => c is VisualElement v && v.Width >= 0 ? v.X : 0).ToList();
         }
 
@@ -604,7 +609,7 @@ namespace DeviceStub
         static bool Touchable(Element element)
         {
             for (Element e = element; e is VisualElement view; e = e.Parent)
-                if (!view.IsVisible || (view.InputTransparent && (e == element || !(e is Layout layout) || layout.CascadeInputTransparent)))
+                if (!view.IsVisible || (e != element && !view.IsEnabled) || (view.InputTransparent && (e == element || !(e is Layout layout) || layout.CascadeInputTransparent)))
                     return false;
             return true;
         }
@@ -651,6 +656,8 @@ namespace DeviceStub
                     ((IButtonController)button).SendReleased();
                     ((IButtonController)button).SendClicked();
                 };
+            if (view.Parent is ViewCell cell && cell.Parent is ListView cells)
+                return () => cells.NotifyRowTapped(cells.TemplatedItems.IndexOf(cell), cell);
             if (view is Switch toggle)
                 return () => toggle.IsToggled = !toggle.IsToggled;
             if (view is CheckBox check)

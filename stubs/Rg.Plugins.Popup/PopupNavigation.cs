@@ -30,6 +30,7 @@ namespace Rg.Plugins.Popup.Services
         sealed class PopupNavigationImpl : IPopupNavigation
         {
             readonly List<PopupPage> stack = new List<PopupPage>();
+            bool leaving;
 
             public event EventHandler<PopupPage> Pushed;
             public event EventHandler<PopupPage> Popped;
@@ -52,8 +53,14 @@ namespace Rg.Plugins.Popup.Services
 
             public Task PopAsync(bool animate = true)
             {
+                // On the phone a popped page leaves the stack only after its closing animation, so
+                // a second pop in the same turn of the main thread pops that page again: no error.
+                if (stack.Count == 0 && leaving)
+                    return Task.CompletedTask;
                 if (stack.Count == 0)
                     throw new InvalidOperationException("No page in the popup stack.");
+                leaving = true;
+                Device.BeginInvokeOnMainThread(() => leaving = false);
                 Remove(stack[stack.Count - 1]);
                 return Task.CompletedTask;
             }

@@ -21,17 +21,21 @@ namespace SkiaSharp.Views.Forms
     public class SKCanvasView : View
     {
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
+        bool painting;
 
+        /// <summary>Paints now; a repaint asked for during the paint is not nested in it (a real view paints later).</summary>
         public void InvalidateSurface()
         {
             int width = (int)Math.Ceiling(Width);
             int height = (int)Math.Ceiling(Height);
-            if (width <= 0 || height <= 0 || PaintSurface == null)
+            if (width <= 0 || height <= 0 || PaintSurface == null || painting)
                 return;
             var info = new SKImageInfo(width, height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
             using (SKSurface surface = SKSurface.Create(info))
             {
-                PaintSurface(this, new SKPaintSurfaceEventArgs(surface, info));
+                painting = true;
+                try { PaintSurface(this, new SKPaintSurfaceEventArgs(surface, info)); }
+                finally { painting = false; }
             }
         }
 
