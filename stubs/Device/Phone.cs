@@ -50,6 +50,7 @@ namespace DeviceStub
         Page shown;
         NavigationPage navigation;
         VisualElement focused;
+        Action lift; // a finger left on a slider's thumb, lifted at the next command
 
         public Phone(PhoneSettings settings = null)
         {
@@ -132,7 +133,7 @@ namespace DeviceStub
                 Element found = Find(target);
                 if (found is SfRangeSlider slider)
                 {
-                    slider.DragTo(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
+                    lift = slider.DragTo(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture));
                     return;
                 }
                 var input = InputIn<InputView>(found, target);
@@ -195,6 +196,8 @@ namespace DeviceStub
 
         public void Wait(double seconds)
         {
+            if (lift != null)
+                Act(() => { });
             Thread.Sleep(TimeSpan.FromSeconds(seconds));
             Settle();
         }
@@ -237,9 +240,11 @@ namespace DeviceStub
         {
             if (Closed)
                 throw new PhoneException("the app is closed");
+            Action held = lift;
+            lift = null;
             try
             {
-                Loop.Invoke(action);
+                Loop.Invoke(held == null ? action : held + action);
             }
             catch (Exception e) when (!(e is PhoneException))
             {
@@ -422,7 +427,7 @@ namespace DeviceStub
 
         void Walk(Element element, int depth, StringBuilder text)
         {
-            if (!Visible(element))
+            if (!Visible(element) || ScrolledAway(element))
                 return;
             Name(element);
             string line = Describe(element, out bool inside);
@@ -438,6 +443,12 @@ namespace DeviceStub
         static bool Visible(Element element)
         {
             return !(element is VisualElement view) || (view.IsVisible && view.Opacity > 0.01);
+        }
+
+        /// <summary>A part of a scroll view's content above what the scroll view shows.</summary>
+        static bool ScrolledAway(Element element)
+        {
+            return element is VisualElement view && view.Parent?.Parent is ScrollView scroll && scroll.ScrollY > 0 && view.Y + view.Height <= scroll.ScrollY;
         }
 
         static IEnumerable<Element> Children(Element element)

@@ -53,7 +53,7 @@ namespace Syncfusion.ListView.XForms
 
         public void ScrollToRowIndex(int rowIndex)
         {
-            ListView?.ScrollToItem(rowIndex);
+            ListView?.ScrollToItem(rowIndex * Math.Max(1, spanCount));
         }
     }
 

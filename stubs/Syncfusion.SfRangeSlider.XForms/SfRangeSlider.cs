@@ -54,12 +54,15 @@ namespace Syncfusion.SfRangeSlider.XForms
         public Color KnobColor { get; set; }
         public Color TickColor { get; set; }
 
-        /// <summary>A drag of the thumb by the user (the device's touch): DragStarted, Value, DragCompleted.</summary>
-        public void DragTo(double value)
+        /// <summary>
+        /// A drag of the thumb by the user (the device's touch): DragStarted, Value; the finger stays on the
+        /// thumb until the returned action lifts it (DragCompleted).
+        /// </summary>
+        public Action DragTo(double value)
         {
             DragStarted?.Invoke(this, new DragThumbEventArgs());
             Value = value;
-            DragCompleted?.Invoke(this, new DragThumbEventArgs());
+            return () => DragCompleted?.Invoke(this, new DragThumbEventArgs());
         }
 
         double Coerce(double value)
