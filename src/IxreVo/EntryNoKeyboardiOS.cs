@@ -1,22 +1,9 @@
-using Xamarin.Forms;
-using Xamarin.KeyboardHelper;
-
 namespace IxreVo
 {
     /// <summary>
-    /// An entry that takes focus and taps but, unless told otherwise, shows no soft keyboard.
+    /// The iOS form of the keyboard-less entry: the same entry as EntryNoKeyboardAndroid.
     /// </summary>
-    public class EntryNoKeyboardiOS : Entry
+    public class EntryNoKeyboardiOS : EntryNoKeyboardAndroid
     {
-        public EntryNoKeyboardiOS()
-        {
-            ShowVirtualKeyboardOnFocus = false;
-        }
-
-        public bool ShowVirtualKeyboardOnFocus
-        {
-            get => KeyboardEffect.GetEnableKeyboard(this);
-            set => KeyboardEffect.SetEnableKeyboard(this, value);
-        }
     }
 }

@@ -8,27 +8,24 @@ namespace IxreVo
     /// </summary>
     public partial class PopListView
     {
-        sealed class TagNumberSearchTemplateLoader
+        abstract class TemplateLoader
         {
             public PopListView root;
             public object[] parentValues;
+        }
 
+        sealed class TagNumberSearchTemplateLoader : TemplateLoader
+        {
             public object LoadDataTemplate() => root.LoadItemTemplate();
         }
 
-        sealed class TagNumberSearchSelectedTemplateLoader
+        sealed class TagNumberSearchSelectedTemplateLoader : TemplateLoader
         {
-            public PopListView root;
-            public object[] parentValues;
-
             public object LoadDataTemplate() => new ItemTemplateLoader().LoadDataTemplate();
         }
 
-        sealed class RequirementListSelectedTemplateLoader
+        sealed class RequirementListSelectedTemplateLoader : TemplateLoader
         {
-            public PopListView root;
-            public object[] parentValues;
-
             public object LoadDataTemplate() => CreatePartItemTemplate().CreateContent();
         }
 
@@ -36,11 +33,8 @@ namespace IxreVo
         /// The part card of the selected form, on the alternating row colours of the unselected
         /// tag-number card.
         /// </summary>
-        sealed class RequirementListTemplateLoader
+        sealed class RequirementListTemplateLoader : TemplateLoader
         {
-            public PopListView root;
-            public object[] parentValues;
-
             public object LoadDataTemplate()
             {
                 var cell = (ViewCell)CreatePartItemTemplate().CreateContent();
