@@ -293,7 +293,7 @@ namespace FendaVik
             {
                 scanned = false;
             }
-            else if (sender == ViewAll)
+            else if (sender == ViewAll.Parent)
             {
                 viewAll = true;
             }
@@ -316,6 +316,7 @@ namespace FendaVik
             {
                 SearchText.Text = "";
             }
+            viewAll = false;
 
             List<IxreVo.Criterion> pillsList = new List<IxreVo.Criterion>();
             filtersList = new Dictionary<string, string>();

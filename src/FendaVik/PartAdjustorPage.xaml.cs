@@ -423,6 +423,7 @@ namespace FendaVik
             this.InputTransparent = true;
             shouldProcess = true;
             var result = await ValidateHandler(sender, e);
+            shouldProcess = false;
             // After a server error the method returns with input still blocked.
             if (timeout) { return; }
             if (result)

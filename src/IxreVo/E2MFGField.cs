@@ -112,7 +112,7 @@ namespace IxreVo
                 await PopupNavigation.Instance.PushAsync(listPopup, true);
                 var result = await listPopup.PageClosedTask;
                 await ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).PopPopup();
-                if (result.Action == PopListAction.Save)
+                if (result?.Action == PopListAction.Save)
                 {
                     // result.Result is used as an index into dropDownDataList, so the popup must
                     // report the position of the chosen row in the list it was given.

@@ -16,8 +16,8 @@ namespace IxreVo
     {
         readonly Label licenceText = new Label { TextColor = Color.Black, FontSize = 14 };
         readonly StackLayout buttons = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center, Spacing = 20 };
-        readonly LabelButton decline = new LabelButton { Text = Languages.ResponseOptions_DECLINE, HeightRequest = 50, WidthRequest = 140, CornerRadius = 4 };
-        readonly LabelButton accept = new LabelButton { Text = Languages.ResponseOptions_I_AGREE, HeightRequest = 50, WidthRequest = 140, CornerRadius = 4 };
+        readonly LabelButton decline = new LabelButton { Text = (string)new TranslateExtension { Text = "ResponseOptions_DECLINE" }.ProvideValue(null), HeightRequest = 50, WidthRequest = 140, CornerRadius = 4 };
+        readonly LabelButton accept = new LabelButton { Text = (string)new TranslateExtension { Text = "ResponseOptions_I_AGREE" }.ProvideValue(null), HeightRequest = 50, WidthRequest = 140, CornerRadius = 4 };
         Stream pdfStream;
 
         public ICommand AcceptCommand { get; set; }

@@ -41,6 +41,7 @@ namespace IxreVo
             // Ignores taps while the choice is stored and the caller is notified.
             this.InputTransparent = true;
             Application.Current.Properties["UsingScanner"] = scannerCheckbox.IsToggled.ToString();
+            appdata.IsUsingExternalScanner = scannerCheckbox.IsToggled;
             Application.Current.SavePropertiesAsync();
             SaveEventHandler?.Invoke("", e);
             this.InputTransparent = false;

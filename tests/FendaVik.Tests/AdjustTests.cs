@@ -25,6 +25,8 @@ namespace FendaVik.Tests
             Assert.Contains("Quantity.ValueEntry: entry \"12\"", phone.Screen());
             phone.Type("AdjQuantity", "0");
             phone.Tap("Bin.entryDrop");
+            phone.Back();
+            phone.Tap("Bin.entryDrop");
             phone.Type("SearchText", "B-0");
             phone.Enter("SearchText");
             Assert.DoesNotContain("\"A-01\"", phone.Screen());
@@ -56,12 +58,13 @@ namespace FendaVik.Tests
             phone.Tap("Save");
             Refused(phone, null, null, "A reason code is needed to change the quantity.");
             Refused(phone, null, null, "The row could not be validated.");
+            phone.Type("Reason", "cycle");
             phone.Tap("Cancel");
             Assert.Contains("\"8\"", Card(phone, "T1003"));
         }
 
         [Fact]
-        public void SaveAnsweredNoIsFinishedByTheNextFieldThroughTheZeroPrompt()
+        public void SaveAnsweredNoIsNotCarriedOutByTheNextField()
         {
             Phone phone = Results("BRK-100");
             OtherTerminalSetsT1002("5");
@@ -71,14 +74,11 @@ namespace FendaVik.Tests
             phone.Tap("No");
             Refused(phone, null, null, "The adjustment was not saved.");
             Refused(phone, null, null, "The row could not be validated.");
-            // The refused save is still pending: the next valid field processes the row, and the
-            // server's prompt then comes from Process, which must get the answer.
             phone.Type("Reason", "scrap");
-            Assert.Contains("The new quantity of tag T1002 is zero", phone.Screen());
-            phone.Tap("Yes");
+            Assert.DoesNotContain("is zero", phone.Screen());
             phone.Tap("Cancel");
             phone.Tap("Enter");
-            Assert.Contains("\"0\"", Card(phone, "T1002"));
+            Assert.Contains("\"5\"", Card(phone, "T1002"));
         }
 
         [Fact]

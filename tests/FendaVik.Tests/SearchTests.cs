@@ -53,13 +53,18 @@ namespace FendaVik.Tests
             Assert.Contains("\"SHF-220\"", screen);
             Assert.DoesNotContain("\"T3001\"", screen);
 
-            // View All: every bin of the warehouse, whatever the scan type.
+            // View All: every bin of the warehouse, whatever the scan type and the typed text.
             phone.Back();
+            phone.Type("SearchText", "T2001");
             phone.Tap("View All");
             screen = phone.Screen();
             foreach (string tag in new[] { "T1001", "T1002", "T2001", "T3001" })
                 Assert.Contains("\"" + tag + "\"", screen);
             Assert.DoesNotContain("\"T4001\"", screen);
+            phone.Back();
+            phone.Type("SearchText", "T3001");
+            phone.Enter("SearchText");
+            Assert.DoesNotContain("\"T1001\"", phone.Screen());
             Assert.Empty(phone.Errors);
         }
 

@@ -31,7 +31,7 @@ namespace FendaVik.Tests
         static void ConfirmForceLogin(Phone phone)
         {
             if (phone.Screen().Contains("already logged in"))
-                phone.Tap("Confirm");
+                phone.Tap("CloseButton");
         }
 
         [Fact]
@@ -70,8 +70,16 @@ namespace FendaVik.Tests
         [Fact]
         public void LanguageChangesTheTextsOfSearchResultsAndConnectionPages()
         {
-            var phone = Phones.LogIn(server);
-            Choose(phone, "Change Language", "SpanishButton", "SetLanguageButton");
+            var phone = Phones.Start();
+            phone.Tap("LangOptions");
+            phone.Tap("FrenchButton");
+            phone.Tap("SetLanguageButton");
+            Phones.FillLogin(phone, server.Address, "ana", "ana123");
+            phone.Tap("Login");
+            Assert.Contains("[Eula.accept: J'accepte]", phone.Screen());
+            phone.Tap("Eula.accept");
+            ConfirmForceLogin(phone);
+            Choose(phone, "Changer de langue", "SpanishButton", "SetLanguageButton");
             Assert.Contains("ViewAll: \"Ver todo\"", phone.Screen());
 
             phone.Tap("ViewAll");
@@ -128,7 +136,7 @@ namespace FendaVik.Tests
             var phone = Phones.LogIn(server);
             Choose(phone, "Scanner Settings");
             Assert.Contains("scannerCheckbox: switch off", phone.Screen());
-            phone.Tap("Use an external scanner");
+            phone.Tap("scannerCheckbox");
             phone.Tap("Save");
             Assert.Contains("SearchText: entry (Search) (no keyboard)", phone.Screen());
             phone.Quit();
@@ -140,6 +148,7 @@ namespace FendaVik.Tests
             Assert.Contains("scannerCheckbox: switch on", again.Screen());
             again.Tap("scannerCheckbox");
             again.Tap("Save");
+            Assert.DoesNotContain("(no keyboard)", again.Screen());
             again.Quit();
 
             var third = Phones.Start(phone.Settings.PropertiesFile);
