@@ -67,9 +67,15 @@ namespace FendaVik.Tests
             FillLogin(phone, server.Address, user, password ?? user + "123");
             phone.Tap("Login");
             phone.Tap("Eula.accept");
-            if (phone.Screen().Contains("already logged in"))
-                phone.Tap("Confirm");
+            ConfirmForceLogin(phone);
             return phone;
+        }
+
+        /// <summary>Ends the user's other session when the server asks (the dialog's Confirm, in any language).</summary>
+        public static void ConfirmForceLogin(Phone phone)
+        {
+            if (phone.Screen().Contains("already logged in"))
+                phone.Tap("CloseButton");
         }
 
         /// <summary>A picture of a barcode (QR by default) to hold in front of the phone's camera.</summary>

@@ -16,8 +16,7 @@ namespace FendaVik.Tests
         {
             phone.Quit();
             Phone again = Phones.Start(phone.Settings.PropertiesFile);
-            if (again.Screen().Contains("already logged in"))
-                again.Tap("Confirm");
+            Phones.ConfirmForceLogin(again);
             return again;
         }
 
@@ -129,8 +128,7 @@ namespace FendaVik.Tests
             Phones.FillLogin(denied, server.Address, "ana", "ana123");
             denied.Tap("Login");
             denied.Tap("Eula.accept");
-            if (denied.Screen().Contains("already logged in"))
-                denied.Tap("Confirm");
+            Phones.ConfirmForceLogin(denied);
             Assert.Throws<PhoneException>(() => denied.Tap("Scan"));
             Assert.StartsWith("== InventorySearch", denied.Screen());
             denied.Quit();

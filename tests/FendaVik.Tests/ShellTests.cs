@@ -28,12 +28,6 @@ namespace FendaVik.Tests
                 phone.Tap(tap);
         }
 
-        static void ConfirmForceLogin(Phone phone)
-        {
-            if (phone.Screen().Contains("already logged in"))
-                phone.Tap("CloseButton");
-        }
-
         [Fact]
         public void QrCodeFillsTheConnectionFieldsAndLogsIn()
         {
@@ -48,7 +42,7 @@ namespace FendaVik.Tests
             phone.Type("Password", "ana123");
             phone.Tap("Login");
             phone.Tap("Eula.accept");
-            ConfirmForceLogin(phone);
+            Phones.ConfirmForceLogin(phone);
             Assert.Contains("== InventorySearch", phone.Screen());
             Assert.Equal("T7", phone.App.Properties["Terminal"]);
         }
@@ -78,7 +72,7 @@ namespace FendaVik.Tests
             phone.Tap("Login");
             Assert.Contains("[Eula.accept: J'accepte]", phone.Screen());
             phone.Tap("Eula.accept");
-            ConfirmForceLogin(phone);
+            Phones.ConfirmForceLogin(phone);
             Choose(phone, "Changer de langue", "SpanishButton", "SetLanguageButton");
             Assert.Contains("ViewAll: \"Ver todo\"", phone.Screen());
 
@@ -142,7 +136,7 @@ namespace FendaVik.Tests
             phone.Quit();
 
             var again = Phones.Start(phone.Settings.PropertiesFile);
-            ConfirmForceLogin(again);
+            Phones.ConfirmForceLogin(again);
             Assert.Contains("SearchText: entry (Search) (no keyboard)", again.Screen());
             Choose(again, "Scanner Settings");
             Assert.Contains("scannerCheckbox: switch on", again.Screen());
@@ -152,7 +146,7 @@ namespace FendaVik.Tests
             again.Quit();
 
             var third = Phones.Start(phone.Settings.PropertiesFile);
-            ConfirmForceLogin(third);
+            Phones.ConfirmForceLogin(third);
             Assert.Contains("SearchText: entry (Search)", third.Screen());
             Assert.DoesNotContain("(no keyboard)", third.Screen());
         }

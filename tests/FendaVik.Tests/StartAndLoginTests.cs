@@ -33,8 +33,7 @@ namespace FendaVik.Tests
             phone.Tap("Login");
             if (phone.Screen().Contains("Eula.accept"))
                 phone.Tap("Eula.accept");
-            if (phone.Screen().Contains("already logged in"))
-                phone.Tap("Confirm");
+            Phones.ConfirmForceLogin(phone);
             foreach (string answer in answers)
                 phone.Tap(answer);
         }
