@@ -428,7 +428,7 @@ namespace FendaVik
                 // The stopwatch restarts only on the first character typed into an empty box.
                 // Later keystrokes leave it running, so the time measured runs from the first
                 // character to Completed.
-                if (fromEmptyString)
+                if (fromEmptyString && String.IsNullOrEmpty(e.OldTextValue))
                 {
                     scanTimer.Reset();
                     scanTimer.Start();

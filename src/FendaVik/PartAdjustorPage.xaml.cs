@@ -234,8 +234,9 @@ namespace FendaVik
             if (response.HasPrompts)
             {
                 response = await HandlePrompts(response, Service.Validate<ServerResponse<MFGCustomDict>>, ValidationParameters);
+                if (response == null) { return false; }
             }
-            else if (response.HasError)
+            if (response.HasError)
             {
                 // The flag stops Update_Clicked from navigating or showing the row failure message
                 // after the exception has been handled.
@@ -271,8 +272,9 @@ namespace FendaVik
                     if (response.HasPrompts)
                     {
                         response = await HandlePrompts(response, Service.Process<ServerResponse<MFGCustomDict>>, ValidationParameters);
+                        if (response == null) { return false; }
                     }
-                    else if (response.HasError)
+                    if (response.HasError)
                     {
                         timeout = true;
                         throw new Exception(response.ErrorMessage);
@@ -355,7 +357,7 @@ namespace FendaVik
             result = response;
             // Repeats until the server stops asking, so a chain of several questions is answered
             // one at a time, each resend carrying only the answer to the latest prompt.
-            while (result.HasPrompts)
+            while (result != null && result.HasPrompts)
             {
                 promptResponse = await GenericPrompt(result.Prompt);
                 var prompt = result.Prompt;
@@ -424,8 +426,14 @@ namespace FendaVik
             shouldProcess = true;
             var result = await ValidateHandler(sender, e);
             shouldProcess = false;
-            // After a server error the method returns with input still blocked.
-            if (timeout) { return; }
+            // After a server error TryCatch has reported it; the flag is cleared and input
+            // unblocked for the next save.
+            if (timeout)
+            {
+                timeout = false;
+                ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = this.InputTransparent = false;
+                return;
+            }
             if (result)
             {
                 // Marks the action as successful for the page that reads this flag, then refreshes

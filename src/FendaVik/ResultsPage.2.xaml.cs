@@ -265,6 +265,7 @@ namespace FendaVik
                 InputTransparent = false;
             } catch (Exception e)
             {
+                InputTransparent = false;
                 await rootPage.HandleError(e.Message, null, null, null, e);
             }
         }

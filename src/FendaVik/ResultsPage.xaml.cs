@@ -564,7 +564,7 @@ namespace FendaVik
         private Dictionary<string, string> searchParams = new Dictionary<string, string>();
 
         //clear all criteria
-        private void ClearAllCriteria_Clicked(object sender, EventArgs e)
+        private async void ClearAllCriteria_Clicked(object sender, EventArgs e)
         {
             this.InputTransparent = true;
             int size = CriteriaLayout.Children.Count;
@@ -578,6 +578,7 @@ namespace FendaVik
             currentCriteria = new List<IxreVo.SearchCriteria>();
             Filters.IsVisible = false;
             ClearAllFrame.IsVisible = false;
+            await Search();
 
             this.InputTransparent = false;
         }

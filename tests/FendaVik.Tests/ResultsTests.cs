@@ -35,11 +35,14 @@ namespace FendaVik.Tests
             Assert.DoesNotContain("\"T1001\"", screen);
             phone.Tap("clear");
             Assert.Contains("\"T1001\"", phone.Screen());
+            // Clear All searches again without the filters.
             phone.Tap("ResultsFilter");
-            phone.Tap("ShowList");
-            Assert.Contains("\"Lot #\"", phone.Screen());
-            phone.Tap("Cancel");
+            SearchTests.AddFilter(phone, "Lot #", "L24-002");
+            SearchTests.AddFilter(phone, "Vendor Code", "STEELCO");
             phone.Tap("Close");
+            Assert.DoesNotContain("\"T1001\"", phone.Screen());
+            phone.Tap("Clear All");
+            Assert.Contains("\"T1001\"", phone.Screen());
 
             phone.Tap("ScanTypeButton");
             phone.Tap("Tag Number");
