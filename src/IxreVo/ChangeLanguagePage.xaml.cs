@@ -196,8 +196,8 @@ namespace IxreVo
             // The task source is created after the push, so a Set tap before GetLanguage runs
             // finds it null and returns nothing to the caller.
             await navigation.PushModalAsync(setLanguagePage, false);
-            // Completes only when Set is tapped with a recognised culture; SetLanguage resolves
-            // this task and clears the field so a second tap can't call SetResult twice.
+            // Completes when Set is tapped with a recognised culture, or with Cancel on the back
+            // arrow; the field is cleared so a second tap can't call SetResult twice.
             string language = await setLanguagePage.GetLanguage();
             await navigation.PopModalAsync(false);
 
@@ -205,14 +205,14 @@ namespace IxreVo
         }
 
         /// <summary>
-        /// The pop is not awaited, so input is made transparent and restored immediately rather
-        /// than for the length of the transition.
+        /// Going back answers Cancel; Language() then pops this modal.
         /// </summary>
         private void BackArrow_Clicked(object sender, EventArgs e)
         {
             this.InputTransparent = true;
 
-            Application.Current.MainPage.Navigation.PopModalAsync();
+            _taskCompletionSource?.SetResult(Languages.Cancel);
+            _taskCompletionSource = null;
 
             this.InputTransparent = false;
         }

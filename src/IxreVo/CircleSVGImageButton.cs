@@ -21,19 +21,5 @@ namespace IxreVo
                 CornerRadius = (float)value / 2;
             }
         }
-
-        /// <summary>
-        /// Unlike SVGImageButton's, a name set here after the button is placed reaches its image.
-        /// </summary>
-        public new string SVGImageName
-        {
-            get => base.SVGImageName;
-            set
-            {
-                SetValue(SVGImageNameProperty, value);
-                SVG.SVGImageName = value;
-                RedrawSVG();
-            }
-        }
     }
 }

@@ -88,12 +88,12 @@ namespace IxreVo
             get => _videoDisplayWidth;
             set
             {
-                if (_videoDisplayWidth != value)
+                // Compared with the camera view's own size, since the paint handler overwrites
+                // the backing field (not this property) with the real preview size.
+                if (ScannerView.VideoOutputDisplayWidth != value)
                 {
                     _videoDisplayWidth = value;
-                    // Pushed straight to the camera view. The paint handler later overwrites the
-                    // backing field (not this property) with the real preview size, so ScannerView
-                    // keeps the last value set through here.
+                    // Pushed straight to the camera view.
                     ScannerView.VideoOutputDisplayWidth = _videoDisplayWidth;
                 }
             }
@@ -104,7 +104,7 @@ namespace IxreVo
             get => _videoDisplayHeight;
             set
             {
-                if (_videoDisplayHeight != value)
+                if (ScannerView.VideoOutputDisplayHeight != value)
                 {
                     _videoDisplayHeight = value;
                     ScannerView.VideoOutputDisplayHeight = _videoDisplayHeight;
@@ -250,13 +250,17 @@ namespace IxreVo
             clearTimer.Enabled = true;
         }
         /// <summary>
-        /// Runs on a timer thread, not the UI thread. Draw() then restarts the timer, so clearing
-        /// repeats every 500 ms while no detections come in.
+        /// Runs on a timer thread, so the clear and the repaint are handed to the UI thread, where
+        /// the paint and detection handlers use the lists. The timer is not restarted here; the
+        /// next detection starts it again.
         /// </summary>
         private void ClearTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            Clear();
-            Draw();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Clear();
+                BarcodeOverlay.InvalidateSurface();
+            });
         }
 
         public void Clear()
@@ -299,6 +303,9 @@ namespace IxreVo
                 // pending capture cannot fire.
                 SelectedIndex = -1;
                 canvas.Clear();
+                // The rectangles are rebuilt from ResultsList on every paint.
+                Rectangles.Clear();
+                ScaledRectangles.Clear();
                 var x = ResultsList.FirstOrDefault();
                 if (x == null)
                     return;

@@ -434,6 +434,7 @@ namespace IxreVo
 				}
 				else
 				{
+					ShowHideBusy(false);
 					return true;
 				}
 			}
@@ -456,6 +457,8 @@ namespace IxreVo
 					}
 					else
 					{
+						// The picker runs its own indicator and skips the lookup while this one runs.
+						ActivityIndicator.IsRunning = false;
 						ShowDatasourceOptions(sender, args);
 					}
 				}

@@ -213,9 +213,9 @@ namespace IxreVo
                 chosenOption = option;
                 ListLabel.Text = option;
 
-                // Enables Add only when filters already exist. The handler below also sets the
-                // button from the entry text.
-                if (CriteriaStack.Children.Count != 0)
+                // Enables Add only when filters already exist and a value is typed. The handler
+                // below also sets the button from the entry text.
+                if (CriteriaStack.Children.Count != 0 && !string.IsNullOrEmpty(CriterionEntry.Text))
                 {
                     Add.IsEnabled = true;
                     Add.Opacity = 1;

@@ -29,12 +29,8 @@ namespace IxreVo {
 
         public bool ShouldConformToHeight { get; set; }
 
-        public bool IsHyperLinked { get; set; }
+        public bool IsHyperLinked { get => (bool)GetValue(IsHyperLinkedProperty); set => SetValue(IsHyperLinkedProperty, value); }
 
-        /// <summary>
-        /// The property setter above does not go through this BindableProperty, so only bound or
-        /// SetValue changes reach the callback.
-        /// </summary>
         public static BindableProperty IsHyperLinkedProperty = BindableProperty.Create(
             propertyName: "IsHyperLinked",
             returnType: typeof(bool),

@@ -50,82 +50,88 @@ namespace IxreVo
         private async void DropFunction()
         {
             this.InputTransparent = true;
-            // Assumes the Tableschema generated to be unchanged
-            // This establishes a relationship to the defined ComboEnums
-            if (this.ComboType == E2ComboType.Unspecified && ColumnName != "" && ColumnName != null)
+            try
             {
-                // Falls back to the first grid header's first table to map ColumnName to a combo
-                // type; Find returns null when no column has that key, so the next line throws on
-                // an unknown ColumnName.
-                GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == ColumnName);
-                ComboType = col.ComboType;
-            }
-            else if(this.ComboType == E2ComboType.Unspecified)
-            {                
-                Binding bind = this.GetBinding(E2Field.FieldValueProperty);
-                // Pulls the indexer key out of a binding path such as "Fields[Order_Priority]":
-                // the lookbehind skips "Fields[" and the match is "Order_Priority]", whose closing
-                // bracket is stripped next.
-                Regex rx = new Regex(@"(?<=\w+\[).+\]"); 
-                Match m = rx.Match(bind.Path);
-                var val = m.Value.Replace("]", "");
-                GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == val);
-                ComboType = col.ComboType;
-            }
-            //  This is setting the ability to drop down out of the extended GridColumn you use to
-            //  initialize the component
-            // Do a webservice request (lists the options in the Drop list that flips up)
-            if (ComboType != E2ComboType.Unspecified)
-            {
-                var service = ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).Service;
-                var enums = await service.GetEnums();
-                string comboTypeString = ComboType.ToString();
-                // First throws when the service returns no enum with this name, so every
-                // E2ComboType other than Unspecified is expected to exist on the back office.
-                KeyValuePair<string, int> info = enums.First(x => x.Key == comboTypeString);
-                string comboString =info.Key;
-                var respDict = await service.GetDropdownData(comboString, "");
-                // The response "data" object is keyed by row id; only its values are kept, so row
-                // order follows the JSON order and the keys are dropped.
-                var dropDownData = ((JObject)respDict["data"]).ToObject<Dictionary<String, MFGCustomDict>>();
-                List<MFGCustomDict> dropDownDataList = dropDownData.Values.ToList();
-                // The union of column names across all rows, in first-seen order; element 0
-                // becomes the column that is matched on and written back into the field.
-                List<String> dropDownDataKeys = dropDownDataList
-                                                .SelectMany(x => x.Keys).Distinct().ToList();
-
-                ((AppData)BindingContext).PopupData = dropDownDataList;
-                ((AppData)BindingContext).PopupMetaData = dropDownDataKeys;
-                var popList = new PopListView(BindingContext, "dynamic", Languages.SelectA + comboString.Replace("_", " "), "");
-                // Indexing [0] throws when the dropdown returns no rows, since no keys are
-                // collected then.
-                popList.MatchProperty = dropDownDataKeys[0];
-                var listPopup = new PopupDialog<PopListEventArgs>(popList);
-                popList.ActionEventHandler += (resultArgs, origArgs) =>
+                // Assumes the Tableschema generated to be unchanged
+                // This establishes a relationship to the defined ComboEnums
+                if (this.ComboType == E2ComboType.Unspecified && ColumnName != "" && ColumnName != null)
                 {
-                    this.InputTransparent = true;
-                    // Completing the task releases the await on PageClosedTask below; SetResult
-                    // throws if the handler fires a second time for the same popup.
-                    listPopup.PageClosedTaskCompletionSource.SetResult((PopListEventArgs)resultArgs);
-                    this.InputTransparent = false;
-                };
-                await PopupNavigation.Instance.PushAsync(listPopup, true);
-                var result = await listPopup.PageClosedTask;
-                await ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).PopPopup();
-                if (result?.Action == PopListAction.Save)
-                {
-                    // result.Result is used as an index into dropDownDataList, so the popup must
-                    // report the position of the chosen row in the list it was given.
-                    this.FieldValue = Convert.ToString(dropDownDataList[result.Result][dropDownDataKeys[0]]);
-                    // Runs the same completion and unfocus handlers as typing would, so a picked
-                    // value goes through the same commit path.
-                    this.ValueEntry_Completed(this, new EventArgs());
-                    this.ValueEntry_Unfocused(this, new FocusEventArgs(this, false));
+                    // Falls back to the first grid header's first table to map ColumnName to a combo
+                    // type; Find returns null when no column has that key, so the next line throws on
+                    // an unknown ColumnName.
+                    GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == ColumnName);
+                    ComboType = col.ComboType;
                 }
-                // Only re-enabled inside this branch; with an Unspecified combo type the field
-                // stays input-transparent after the tap.
-                this.InputTransparent = false;
+                else if(this.ComboType == E2ComboType.Unspecified && this.GetBinding(E2Field.FieldValueProperty) != null)
+                {                
+                    Binding bind = this.GetBinding(E2Field.FieldValueProperty);
+                    // Pulls the indexer key out of a binding path such as "Fields[Order_Priority]":
+                    // the lookbehind skips "Fields[" and the match is "Order_Priority]", whose closing
+                    // bracket is stripped next.
+                    Regex rx = new Regex(@"(?<=\w+\[).+\]"); 
+                    Match m = rx.Match(bind.Path);
+                    var val = m.Value.Replace("]", "");
+                    GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == val);
+                    ComboType = col.ComboType;
+                }
+                //  This is setting the ability to drop down out of the extended GridColumn you use to
+                //  initialize the component
+                // Do a webservice request (lists the options in the Drop list that flips up)
+                if (ComboType != E2ComboType.Unspecified)
+                {
+                    var service = ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).Service;
+                    var enums = await service.GetEnums();
+                    string comboTypeString = ComboType.ToString();
+                    // First throws when the service returns no enum with this name, so every
+                    // E2ComboType other than Unspecified is expected to exist on the back office.
+                    KeyValuePair<string, int> info = enums.First(x => x.Key == comboTypeString);
+                    string comboString =info.Key;
+                    var respDict = await service.GetDropdownData(comboString, "");
+                    // The response "data" object is keyed by row id; only its values are kept, so row
+                    // order follows the JSON order and the keys are dropped.
+                    var dropDownData = ((JObject)respDict["data"]).ToObject<Dictionary<String, MFGCustomDict>>();
+                    List<MFGCustomDict> dropDownDataList = dropDownData.Values.ToList();
+                    // The union of column names across all rows, in first-seen order; element 0
+                    // becomes the column that is matched on and written back into the field.
+                    List<String> dropDownDataKeys = dropDownDataList
+                                                    .SelectMany(x => x.Keys).Distinct().ToList();
+
+                    ((AppData)BindingContext).PopupData = dropDownDataList;
+                    ((AppData)BindingContext).PopupMetaData = dropDownDataKeys;
+                    var popList = new PopListView(BindingContext, "dynamic", Languages.SelectA + comboString.Replace("_", " "), "");
+                    // Indexing [0] throws when the dropdown returns no rows, since no keys are
+                    // collected then.
+                    popList.MatchProperty = dropDownDataKeys[0];
+                    var listPopup = new PopupDialog<PopListEventArgs>(popList);
+                    popList.ActionEventHandler += (resultArgs, origArgs) =>
+                    {
+                        this.InputTransparent = true;
+                        // Completing the task releases the await on PageClosedTask below; SetResult
+                        // throws if the handler fires a second time for the same popup.
+                        listPopup.PageClosedTaskCompletionSource.SetResult((PopListEventArgs)resultArgs);
+                        this.InputTransparent = false;
+                    };
+                    await PopupNavigation.Instance.PushAsync(listPopup, true);
+                    var result = await listPopup.PageClosedTask;
+                    await ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).PopPopup();
+                    if (result?.Action == PopListAction.Save)
+                    {
+                        // result.Result is used as an index into dropDownDataList, so the popup must
+                        // report the position of the chosen row in the list it was given.
+                        this.FieldValue = Convert.ToString(dropDownDataList[result.Result][dropDownDataKeys[0]]);
+                        // Runs the same completion and unfocus handlers as typing would, so a picked
+                        // value goes through the same commit path.
+                        this.ValueEntry_Completed(this, new EventArgs());
+                        this.ValueEntry_Unfocused(this, new FocusEventArgs(this, false));
+                    }
+                }
             }
+            catch (Exception error)
+            {
+                await ((NavigationScreen)((NavigationPage)Application.Current.MainPage).RootPage).HandleError(error.Message, ex: error);
+            }
+            // Re-enabled whatever the combo type, and after a failed lookup too.
+            this.InputTransparent = false;
         }
 
         protected override void OnPropertyChanged(string propertyName = null)
@@ -178,8 +184,8 @@ namespace IxreVo
             {
                 DropCommand = new Command(DropFunction);
             }
-            // Adds a new recognizer each time the view loads, so repeated loads can stack several
-            // taps onto one drop control.
+            // The recognizer of an earlier load is replaced, so one tap runs the drop once.
+            this.entryDrop.GestureRecognizers.Clear();
             this.entryDrop.GestureRecognizers.Add(new TapGestureRecognizer { Command = DropCommand});
         }
     }

@@ -277,6 +277,7 @@ namespace IxreVo
                     appdata.NoCameraPermissions = true;
                     await Utilities.ShowPromptDialog(Languages.Error, Languages.InsufficientCameraPermissions);
                     await GoToConnectionInfo();
+                    return;
                 }
             }
 

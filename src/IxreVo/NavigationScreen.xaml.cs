@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -7,6 +8,7 @@ using Xamarin.Forms.Xaml;
 using FendaVik;
 using Rg.Plugins.Popup.Services;
 using Newtonsoft.Json.Linq;
+using Xamarin.Essentials;
 
 namespace IxreVo
 {
@@ -57,6 +59,17 @@ namespace IxreVo
 
                     if (Application.Current.Properties.ContainsKey("PlainTextPassword"))
                         data.Password = Application.Current.Properties["PlainTextPassword"] as string;
+                    else
+                    {
+                        try
+                        {
+                            data.Password = await SecureStorage.GetAsync("PlainTextPassword");
+                        }
+                        catch (Exception error)
+                        {
+                            Trace.WriteLine(error.Message);
+                        }
+                    }
 
                     if (Application.Current.Properties.ContainsKey("UsingScanner"))
                         appdata.IsUsingExternalScanner = bool.Parse(Application.Current.Properties["UsingScanner"].ToString());
@@ -201,7 +214,7 @@ namespace IxreVo
             }
         }
 
-        void SaveConnectionInfo(Dictionary<string, object> info)
+        async void SaveConnectionInfo(Dictionary<string, object> info)
         {
             AppData data = (AppData)BindingContext;
             if (Utilities.HasValueFor<string>(info, "result"))
@@ -211,8 +224,19 @@ namespace IxreVo
                 Application.Current.Properties["Database"] = data.Database;
                 Application.Current.Properties["UserName"] = data.UserName.Trim();
                 Application.Current.Properties["Terminal"] = data.Terminal;
-                Application.Current.Properties["PlainTextPassword"] = data.Password;
-                Application.Current.SavePropertiesAsync();
+                // The password goes to SecureStorage, as ConnectionPage keeps it; only a platform
+                // without secure storage keeps it in the application properties.
+                try
+                {
+                    await SecureStorage.SetAsync("PlainTextPassword", data.Password);
+                    Application.Current.Properties.Remove("PlainTextPassword");
+                }
+                catch (Exception error)
+                {
+                    Trace.WriteLine(error.Message);
+                    Application.Current.Properties["PlainTextPassword"] = data.Password;
+                }
+                await Application.Current.SavePropertiesAsync();
             }
         }
 
@@ -264,6 +288,7 @@ namespace IxreVo
 
             }
 
+            ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
             return isMultipleCompanies;
         }
 
@@ -290,8 +315,9 @@ namespace IxreVo
             if (selectedCompany != null)
             {
                 serviceData = await LoginToCompany(serviceData, selectedCompany);
-                appdata.SelectedCompany = selectedCompany;
                 result = serviceData != null;
+                if (result)
+                    appdata.SelectedCompany = selectedCompany;
             }
             return result;
         }

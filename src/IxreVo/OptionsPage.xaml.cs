@@ -87,8 +87,9 @@ namespace IxreVo
         {
             //enable touch on main page
             ((ContentPage)((NavigationPage)Application.Current.MainPage).CurrentPage).InputTransparent = false;
-            //pop modal that shows this page
-            Application.Current.MainPage.Navigation.PopModalAsync(false);
+            //answer no option; Option pops the modal that shows this page
+            _taskCompletionSource?.SetResult(null);
+            _taskCompletionSource = null;
         }
         /// <summary>
         /// Pushes the options page as a model. It will wait until item selection to pop the modal.
@@ -105,8 +106,7 @@ namespace IxreVo
             {
                 await navigation.PushModalAsync(modal, false);
             });
-            // Completes only when a list row is tapped; closing with the X pops the modal without
-            // completing this task, so the awaiting caller then waits on indefinitely.
+            // Completes when a list row is tapped, or with null when the X closes the page.
             String option = await modal.GetOption();
             await navigation.PopModalAsync(false);
             return option;

@@ -16,7 +16,7 @@ namespace IxreVo
     public class SVG : ContentView
     {
         // Utilize Bindables to facilitate more graceful redraw
-        public static BindableProperty ScaleTypeProperty = BindableProperty.Create("SVGScaleType", typeof(ScaleType), typeof(Xamarin.Forms.View), ScaleType.Aspect, BindingMode.TwoWay, null,
+        public static BindableProperty SVGScaleTypeProperty = BindableProperty.Create("SVGScaleType", typeof(ScaleType), typeof(Xamarin.Forms.View), ScaleType.Aspect, BindingMode.TwoWay, null,
             (bindable, oldValue, newValue) =>
             {
                 // Each property callback copies into a plain property of the same name; the plain
@@ -46,9 +46,9 @@ namespace IxreVo
                     if (newValue != null)
                     {
                         SVG ctrl = (SVG)bindable;
-                        // Unlike the other two, a recolour does not call Load or invalidate, so it
-                        // shows on the next paint only.
+                        // A recolour needs no Load, only a repaint.
                         ctrl.Recolor = (string)newValue;
+                        RedrawCanvas(bindable, oldValue, newValue);
                     }
                 });
         /// <summary>
@@ -175,6 +175,12 @@ namespace IxreVo
                 {
                     //Inexact Translation, tolerates small differences
                     drawSizing = SKMatrix.MakeScale(widthScale, heightScale);
+                    // The dynamic text is sized by the smaller scale and centred like the aspect
+                    // types; the picture's own offset cancels that centring.
+                    aspectScale = Math.Min(widthScale, heightScale);
+                    drawSizing.TransX = -(containerWidth - pictureWidth * aspectScale) / 2f;
+                    drawSizing.TransY = -(containerHeight - pictureHeight * aspectScale) / 2f;
+                    canvas.Translate(-drawSizing.TransX, -drawSizing.TransY);
                 }
                 else if (SVGScaleType == ScaleType.Aspect)
                 {

@@ -56,7 +56,7 @@ namespace IxreVo
         }
 
 
-        public string SVGImageName { get; set; }
+        public string SVGImageName { get => (string)GetValue(SVGImageNameProperty); set => SetValue(SVGImageNameProperty, value); }
         public static BindableProperty SVGImageNameProperty = BindableProperty.Create(
            propertyName: "SVGImageName",
                 returnType: typeof(string),
@@ -71,11 +71,12 @@ namespace IxreVo
                         return;
                     var control = (SVGImageButton) bindable;
                     control.SVGImageName = (string) newValue;
+                    control.SVG.SVGImageName = control.SVGImageName;
                     control.RedrawSVG();
 
                 });
 
-        public string SVGRecolor { get; set; }
+        public string SVGRecolor { get => (string)GetValue(SVGImageRecolorProperty); set => SetValue(SVGImageRecolorProperty, value); }
         public static BindableProperty SVGImageRecolorProperty = BindableProperty.Create(
            propertyName: "SVGRecolor",
                 returnType: typeof(string),
@@ -88,13 +89,14 @@ namespace IxreVo
                         return;
                     var control = (SVGImageButton) bindable;
                     control.SVGRecolor = (string) newValue;
+                    control.SVG.Recolor = control.SVGRecolor;
                     control.RedrawSVG();
 
                 });
 
         public string DynamicImageText { get; set; }
         public static BindableProperty DynamicImageTextProperty = BindableProperty.Create(
-           propertyName: "SVGImageName",
+           propertyName: "DynamicImageText",
                 returnType: typeof(string),
                 declaringType: typeof(View),
                 defaultValue: "",
@@ -105,10 +107,9 @@ namespace IxreVo
                         return;
                     var control = (SVGImageButton) bindable;
                     control.DynamicImageText = (string) newValue;
-                    // The text is handed to the SVG only after the reload here, unlike the name
-                    // and recolour handlers.
-                    control.RedrawSVG();
+                    // The text is handed to the SVG before the reload, so the redraw shows it.
                     control.SVG.DynamicImageText = (string) newValue;
+                    control.RedrawSVG();
                 });
         protected override void OnParentSet()
         {

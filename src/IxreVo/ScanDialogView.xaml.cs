@@ -94,6 +94,8 @@ namespace IxreVo
                     // The grey backdrop and the entry panel share row 0 and are shown or hidden
                     // together.
                     ColorBox.IsVisible = EntryInfo.IsVisible = showManualInput;
+                    // The row heights depend on it in landscape.
+                    Sizing(this, EventArgs.Empty);
                 }
             }
         }

@@ -36,13 +36,13 @@ namespace IxreVo
             }
             Sizing();
         }
-        void Save_Clicked(object sender, EventArgs e)
+        async void Save_Clicked(object sender, EventArgs e)
         {
             // Ignores taps while the choice is stored and the caller is notified.
             this.InputTransparent = true;
             Application.Current.Properties["UsingScanner"] = scannerCheckbox.IsToggled.ToString();
             appdata.IsUsingExternalScanner = scannerCheckbox.IsToggled;
-            Application.Current.SavePropertiesAsync();
+            await Application.Current.SavePropertiesAsync();
             SaveEventHandler?.Invoke("", e);
             this.InputTransparent = false;
         }

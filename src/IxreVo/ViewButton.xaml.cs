@@ -42,6 +42,9 @@ namespace IxreVo
 
         private void SetInnerView(View view)
         {
+            // A cleared view leaves the current one in place.
+            if (view == null)
+                return;
             _view = view;
             // The inner view must not take touches, or the button underneath would never be
             // pressed.

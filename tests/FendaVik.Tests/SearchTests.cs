@@ -20,7 +20,7 @@ namespace FendaVik.Tests
             return again;
         }
 
-        static void AddFilter(Phone phone, string filter, string value)
+        internal static void AddFilter(Phone phone, string filter, string value)
         {
             phone.Tap("ShowList");
             phone.Tap(filter);
@@ -74,8 +74,14 @@ namespace FendaVik.Tests
             phone.Tap("Filter");
             AddFilter(phone, "Vendor Code", "STEELCO");
             AddFilter(phone, "Lot #", "L24-002");
+            // With filters there, Add still waits for a value.
+            phone.Tap("ShowList");
+            phone.Tap("Tag #");
+            phone.Tap("Save");
+            Assert.Throws<PhoneException>(() => phone.Tap("Add"));
             phone.Tap("Close");
             Assert.Contains("\"Clear All\"", phone.Screen());
+            Assert.DoesNotContain("Tag #:", phone.Screen());
 
             // One pill removed: it is offered again, the other is not.
             phone.Tap("clear");

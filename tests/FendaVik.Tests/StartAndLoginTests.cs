@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DeviceStub;
 using IxreVo;
@@ -59,6 +61,17 @@ namespace FendaVik.Tests
             Phone next = Phones.Start(phone.Settings.PropertiesFile);
             Assert.Equal("NavigationScreen,InventorySearch", Pages(next));
             Assert.Contains("\"Acme Machining\"", next.Screen());
+            next.Back();
+            next.Quit();
+
+            // A saved server without a saved data source: the server's list is offered at once.
+            var saved = JsonNode.Parse(File.ReadAllText(phone.Settings.PropertiesFile)).AsObject();
+            saved.Remove("Database");
+            File.WriteAllText(phone.Settings.PropertiesFile, saved.ToJsonString());
+            next = Phones.Start(phone.Settings.PropertiesFile);
+            next.Tap("E2_LIVE");
+            LogIn(next);
+            Assert.StartsWith("== InventorySearch", next.Screen());
         }
 
         [Fact]
