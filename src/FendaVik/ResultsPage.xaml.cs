@@ -70,7 +70,7 @@ namespace FendaVik
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent(); //interface
-            templatePortrait = new DataTemplate(new hz { root = this }.LoadDataTemplate);
+            templatePortrait = new DataTemplate(new PortraitTemplateLoader { root = this }.LoadDataTemplate);
 
             filtersList = prevPageFiltersList; //push in filters from prev page
             currentCriteria = prevPageCriteria; //push in criteria from prev page

@@ -21,7 +21,7 @@ namespace IxreVo
 
         sealed class TagNumberSearchSelectedTemplateLoader : TemplateLoader
         {
-            public object LoadDataTemplate() => new ItemTemplateLoader().LoadDataTemplate();
+            public object LoadDataTemplate() => new SelectedTagNumberCardBuilder().LoadDataTemplate();
         }
 
         sealed class RequirementListSelectedTemplateLoader : TemplateLoader

@@ -4,7 +4,7 @@ namespace IxreVo {
 
     public partial class PopListView : ContentView, System.ComponentModel.INotifyPropertyChanged {
 
-        private sealed partial class ItemTemplateLoader {
+        private sealed class SelectedTagNumberCardBuilder {
 
             /// <summary>
             /// Builds one list cell per call, so every row gets its own view tree and bindings.

@@ -6,11 +6,11 @@ using Xamarin.Forms.Xaml;
 
 namespace FendaVik
 {
-	public partial class ResultsPage : global::Xamarin.Forms.ContentPage
+	public partial class ResultsPage : ContentPage
 	{
 		private DataTemplate templatePortrait;
 
-		private sealed partial class hz
+		private sealed class PortraitTemplateLoader
 		{
 			internal ResultsPage root;
 
