@@ -161,7 +161,7 @@ namespace FendaVik
 
                 // Screens under 7.9 inches count as phones and get the smaller default heading
                 // font.
-                isPhone = (screenSizeInches < 7.9);
+                isPhone = (screenSizeInches < IxreVo.AppConstants.phoneTabletCutoff);
 
                 if (isPhone)
                 {

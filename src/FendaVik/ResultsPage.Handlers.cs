@@ -46,13 +46,13 @@ namespace FendaVik
                             // The column count (second number) is the only value that differs
                             // between layouts; spacing, content spacing and font size are always
                             // 5, 6 and 16.
-                            CompleteLayout(defaultLayout, 5, 2, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 2, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                         else
                         {
                             // TABLET LAYOUT
                             cardControlsObject.currentLayout = CardLayoutSettings.TabletPortraitVerticalCards;
-                            CompleteLayout(defaultLayout, 5, 3, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 3, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                     } else
                     {
@@ -60,13 +60,13 @@ namespace FendaVik
                         {
                             // PHONE
                             cardControlsObject.currentLayout = CardLayoutSettings.PhonePortraitHorizontalCards;
-                            CompleteLayout(defaultLayout, 5, 1, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 1, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                         else
                         {
                             // TABLET
                             cardControlsObject.currentLayout = CardLayoutSettings.TabletPortraitHorizontalCards;
-                            CompleteLayout(defaultLayout, 5, 2, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 2, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                     }
                 }
@@ -80,12 +80,12 @@ namespace FendaVik
                         {
                             // PHONE LAYOUT
                             cardControlsObject.currentLayout = CardLayoutSettings.PhoneLandscapeVerticalCards;
-                            CompleteLayout(defaultLayout, 5, 4, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 4, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         } else
                         {
                             // TABLET LAYOUT
                             cardControlsObject.currentLayout = CardLayoutSettings.TabletLandscapeVerticalCards;
-                            CompleteLayout(defaultLayout, 5, 5, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 5, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                     }
                     else
@@ -94,13 +94,13 @@ namespace FendaVik
                         {
                             // PHONE LAYOUT
                             cardControlsObject.currentLayout = CardLayoutSettings.PhoneLandscapeHorizontalCards;
-                            CompleteLayout(defaultLayout, 5, 2, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 2, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                         else
                         {
                             // TABLET LAYOUT
                             cardControlsObject.currentLayout = CardLayoutSettings.TabletLandscapeHorizontalCards;
-                            CompleteLayout(defaultLayout, 5, 4, 6, 16);
+                            CompleteLayout(defaultLayout, 5, 4, AppConstants.DefaultCardSpacing, AppConstants.DefaultCardFontSize);
                         }
                     }
                 }
@@ -119,7 +119,7 @@ namespace FendaVik
         /// Saved per-layout settings win over the defaults unless defaultLayout is true. Example: a
         /// saved PhonePortraitVerticalCards entry with 3 columns overrides the default of 2.
         /// </summary>
-        void CompleteLayout(bool defaultLayout, int spacing, int defaultColumns = 2, int defaultContentSpacing = 6, int defaultFontSize = 16)
+        void CompleteLayout(bool defaultLayout, int spacing, int defaultColumns = 2, int defaultContentSpacing = AppConstants.DefaultCardSpacing, int defaultFontSize = AppConstants.DefaultCardFontSize)
         {
             // The template follows the card direction, not the orientation; vertical cards use
             // templatePortrait even in landscape.

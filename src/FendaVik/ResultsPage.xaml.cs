@@ -90,7 +90,7 @@ namespace FendaVik
             //screen size
             screenSizeInches = DependencyService.Get<IScreenSizeInches>().GetScreenSizeInches();
             // Screens under 7.9 inches are treated as phones.
-            isPhone = screenSizeInches < 7.9;
+            isPhone = screenSizeInches < AppConstants.phoneTabletCutoff;
 
             CultureInfo ci = new CultureInfo(Application.Current.Properties["currentLanguage"] as string); //culture
             Languages.Culture = ci; //configure language to change any string depending on device language
@@ -113,7 +113,7 @@ namespace FendaVik
                 cardControlsObject.cardSettings[cardControlsObject.currentLayout] = new IxreVo.CardLayoutData
                 {
                     numColumns = 2,
-                    contentSpacing = 6,
+                    contentSpacing = AppConstants.DefaultCardSpacing,
                     fontSize = 13
                 };
             }
@@ -470,7 +470,7 @@ namespace FendaVik
         {
             // The privilege call is only made on API version 1 or higher. Older services skip the
             // check.
-            if ((int)Service.APIVersion >= 1)
+            if (Service.APIVersion >= MobileMfgAPIVersions.V1)
             {
                 if (!await rootPage.TryCatch<bool>(Service.GetMfgInventoryAdjPrivileges<bool>))
                 {

@@ -29,7 +29,7 @@ namespace IxreVo
             double fontSize = 0;
 
             //phone handling
-            if (size < 7.9)
+            if (size < AppConstants.phoneTabletCutoff)
             {
                 if (returnParameter)
                 {

@@ -60,8 +60,8 @@ namespace IxreVo
         /// <returns></returns>
         public static double AndroidGetFontSize(double requestedSize)
         {
-            // The factor of 1.0 leaves the size unchanged; 14 returns 14.
-            return requestedSize * 1.0;
+            // A FontScale of 1 leaves the size unchanged; 14 returns 14.
+            return requestedSize * AndroidConstants.FontScale;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace IxreVo
         /// <returns></returns>
         public static float IOSGetFontSize(double requestedSize)
         {
-            return (float)(requestedSize * 1.0);
+            return (float)(requestedSize * IOSConstants.FontScale);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace IxreVo
         {
             // An empty or null argument gives 8; a non-numeric string throws a FormatException
             // from Convert.ToSingle.
-            return (string.IsNullOrEmpty(requestedSpacing) ? 8f : Convert.ToSingle(requestedSpacing)) * 1.0f;
+            return (string.IsNullOrEmpty(requestedSpacing) ? AndroidConstants.DefaultLineSpacing : Convert.ToSingle(requestedSpacing)) * AndroidConstants.LineSpacingScale;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace IxreVo
         /// <returns></returns>
         public static float IOSGetLineSpacing(string requestedSpacing = "")
         {
-            return (string.IsNullOrEmpty(requestedSpacing) ? 8f : Convert.ToSingle(requestedSpacing)) * 1.0f;
+            return (string.IsNullOrEmpty(requestedSpacing) ? IOSConstants.DefaultLineSpacing : Convert.ToSingle(requestedSpacing)) * IOSConstants.LineSpacingScale;
         }
 
         /// <summary>
