@@ -70,7 +70,7 @@ namespace FendaVik
         {
             get
             {
-                return cardControlsObject.template;
+                return cardControlsObject.verticalCards;
             }
         }
 

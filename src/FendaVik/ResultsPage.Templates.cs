@@ -130,7 +130,7 @@ namespace FendaVik
 
 				CustomLabel captionLabel = new CustomLabel
 				{
-					Text = (string)((IMarkupExtension)new TranslateExtension { Text = captionKey }).ProvideValue(null),
+					Text = (string)new TranslateExtension { Text = captionKey }.ProvideValue(null),
 					TextColor = Color.Black,
 					FontAttributes = FontAttributes.Bold,
 					MaxLines = 1,

@@ -44,7 +44,7 @@ namespace FendaVik
         public IxreVo.CardControlsObject cardControlsObject; //card layout settings
         public AppData appdata => (AppData)rootPage.BindingContext; //create app data
         private MfgAdjustmentServiceManager Service => rootPage.Service; //service
-        public bool verticalCards => cardControlsObject.template; //vertical cards or not
+        public bool verticalCards => cardControlsObject.verticalCards; //vertical cards or not
 
         //results of the inventory search
         private List<IxreVo.MFGCustomDict> invSearchResults
@@ -117,7 +117,7 @@ namespace FendaVik
                     fontSize = 13
                 };
             }
-            if (Application.Current.Properties.ContainsKey("cardOrientation")) cardControlsObject.template = Convert.ToBoolean(Application.Current.Properties["cardOrientation"] as string); //vertical or horizontal cards
+            if (Application.Current.Properties.ContainsKey("cardOrientation")) cardControlsObject.verticalCards = Convert.ToBoolean(Application.Current.Properties["cardOrientation"] as string); //vertical or horizontal cards
             //theme
             if (Application.Current.Properties.ContainsKey("theme")) switchTheme = Convert.ToBoolean(Application.Current.Properties["theme"] as string); //theme
             listView.ItemAppearing += ListView_ItemAppearing; //loading

@@ -11,7 +11,7 @@ namespace IxreVo
         public Dictionary<CardLayoutSettings, CardLayoutData> cardSettings { get; set; }
         public CardLayoutSettings currentLayout { get; set; }
 
-        public bool template { get; set; }
+        public bool verticalCards { get; set; }
 
         public Dictionary<bool, DataTemplate> templateData { get; set; }
 
@@ -19,7 +19,7 @@ namespace IxreVo
         {
             cardSettings = new Dictionary<CardLayoutSettings, CardLayoutData>();
             // Key true maps to the vertical (portrait) template and false to the landscape one, so
-            // the template flag selects a template by indexing this dictionary.
+            // the verticalCards flag selects a template by indexing this dictionary.
             templateData = new Dictionary<bool, DataTemplate>() { { true, vertical }, { false, landscape } };
         }
     }

@@ -64,7 +64,7 @@ namespace IxreVo
             listView = ListView;
             gridLayout = GridLayout;
 
-            CardOrientationControls();
+            SaveOriginalOrientation();
 
             ImageSizeValue.IsVisible = appdata.HasAdjustableImages;
             ImageSizeSlider.IsVisible = appdata.HasAdjustableImages;
@@ -76,9 +76,9 @@ namespace IxreVo
             // Handlers are attached only after the initial Value assignments above, so seeding the
             // sliders does not write entries into cardSettings or refresh the list.
             ColumnSlider.ValueChanging += ColumnSlider_ValueChanging;
-            FontSizeSlider.ValueChanging += FontSizeSlider_ValueChanged;
-            ImageSizeSlider.ValueChanging += ImageSizeSlider_ValueChanged;
-            SpacingSlider.ValueChanging += SpacingSlider_ValueChanged;
+            FontSizeSlider.ValueChanging += FontSizeSlider_ValueChanging;
+            ImageSizeSlider.ValueChanging += ImageSizeSlider_ValueChanging;
+            SpacingSlider.ValueChanging += SpacingSlider_ValueChanging;
             ColumnValue.Text = $"{GridLayout.SpanCount} {Languages.Columns}";
             // Throws KeyNotFoundException unless CardFontSize is one of 10, 13, 16, 19 or 22, the
             // tick values of the font slider (10 to 22 in steps of 3).
@@ -143,12 +143,12 @@ namespace IxreVo
 
 
         //Saves the original orientation of the gallery for volatile use if the user cancels
-        private void CardOrientationControls() => originalOrientation = cardControlsObject.template;
+        private void SaveOriginalOrientation() => originalOrientation = cardControlsObject.verticalCards;
 
         //Changes button states based off of the card orientation
         void SetButtonStates()
         {
-            if (cardControlsObject.template)
+            if (cardControlsObject.verticalCards)
             {
                 VerticalButton.ButtonBackgroundColor = this.redesignBlue;
                 VerticalButton.TextColor = Color.White;
@@ -167,10 +167,10 @@ namespace IxreVo
         //Toggles the gallery orientation
         private void ChangeOrientation(object sender, EventArgs args)
         {
-            cardControlsObject.template = !cardControlsObject.template;
+            cardControlsObject.verticalCards = !cardControlsObject.verticalCards;
             // The template is swapped first so dynamicallyLayout and UpdateSliderValues read the
             // span count and spacing of the new orientation.
-            listView.ItemTemplate = cardControlsObject.templateData[cardControlsObject.template];
+            listView.ItemTemplate = cardControlsObject.templateData[cardControlsObject.verticalCards];
             dynamicallyLayout();
             UpdateSliderValues();
             SetButtonStates();
@@ -208,7 +208,7 @@ namespace IxreVo
             // changed.
             cardControlsObject.cardSettings[cardControlsObject.currentLayout] = data;
         }
-        void ImageSizeSlider_ValueChanged(object sender, ValueEventArgs e)
+        void ImageSizeSlider_ValueChanging(object sender, ValueEventArgs e)
         {
             //Changes text and spacing between cells
 
@@ -228,7 +228,7 @@ namespace IxreVo
             cardControlsObject.cardSettings[cardControlsObject.currentLayout] = data;
         }
 
-        void SpacingSlider_ValueChanged(object sender, ValueEventArgs e)
+        void SpacingSlider_ValueChanging(object sender, ValueEventArgs e)
         {
             int val = (int)e.Value;
             appdata.CardSpacing = val;
@@ -245,7 +245,7 @@ namespace IxreVo
             cardControlsObject.cardSettings[cardControlsObject.currentLayout] = data;
         }
 
-        void FontSizeSlider_ValueChanged(object sender, ValueEventArgs e)
+        void FontSizeSlider_ValueChanging(object sender, ValueEventArgs e)
         {
             //Changes text and spacing between cells
 
@@ -277,7 +277,7 @@ namespace IxreVo
             string  newSettings = JsonConvert.SerializeObject(cardControlsObject.cardSettings);
             Application.Current.Properties["cardSettings"] =newSettings;
             // Orientation is stored as the bool's string form, "True" or "False".
-            Application.Current.Properties["cardOrientation"] = cardControlsObject.template.ToString();
+            Application.Current.Properties["cardOrientation"] = cardControlsObject.verticalCards.ToString();
             // The save task is not awaited; the popup closes without waiting for properties to be
             // written.
             _ = Application.Current.SavePropertiesAsync();
@@ -298,11 +298,11 @@ namespace IxreVo
 
 
             //Returns the orientation gallery back to what it was before it was changed
-            if (cardControlsObject.template != originalOrientation)
+            if (cardControlsObject.verticalCards != originalOrientation)
             {
                 // Only the flag is restored; listView.ItemTemplate is not reassigned here before
                 // dynamicallyLayout runs.
-                cardControlsObject.template = originalOrientation;
+                cardControlsObject.verticalCards = originalOrientation;
             }
 
             // Runs after settings and orientation are restored so the list is laid out from the
@@ -324,12 +324,12 @@ namespace IxreVo
             }
 
             //Sets the gallery back to its default position
-            if (!cardControlsObject.template)
+            if (!cardControlsObject.verticalCards)
             {
                 // true is treated as the default orientation; the template is reassigned only when
                 // it actually changes.
-                cardControlsObject.template = true;
-                listView.ItemTemplate = cardControlsObject.templateData[cardControlsObject.template];
+                cardControlsObject.verticalCards = true;
+                listView.ItemTemplate = cardControlsObject.templateData[cardControlsObject.verticalCards];
             }
 
             //Refreshes view

@@ -386,7 +386,7 @@ namespace IxreVo
             // ProvideValue is given a null service provider, so this works only while
             // TranslateExtension reads nothing from it; the cast to string assumes the extension
             // returns text.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Color AppColor(string key)

@@ -30,7 +30,6 @@ namespace IxreVo
             Server.FieldValue = Server.FieldValue.Trim();
             UserName.FieldValue = UserName.FieldValue.Trim();
 
-			MfgAdjustmentServiceManagerData mdata;
 			try
 			{
 				AppData data = (AppData)BindingContext;
@@ -39,8 +38,7 @@ namespace IxreVo
 
 				if (Utilities.HasMatch(data.Server, "https://") || data.allowInsecureConnection)
 				{
-					mdata = data.GetMFGServiceManagerData();
-					Service.SetServiceManagerData(mdata);
+					Service.SetServiceManagerData(data.GetMFGServiceManagerData());
 					ShowHideBusy(true);
 
                     // The push is queued on the main thread, so the indicator below is cleared
@@ -164,8 +162,7 @@ namespace IxreVo
 			}
 			if (Application.Current.Properties.ContainsKey("Database"))
 			{
-				string database = (string)Application.Current.Properties["Database"];
-				Database.Text = database;
+				Database.Text = (string)Application.Current.Properties["Database"];
 			}
 			if (Application.Current.Properties.ContainsKey("Terminal"))
 			{
@@ -354,18 +351,18 @@ namespace IxreVo
 			content.WidthRequest = this.Width;
 			PopupDialog<string> popup = new PopupDialog<string>(content);
 
-			content.CancelButtonEventHandler += (EventHandler)((object send, EventArgs obj) =>
+			content.CancelButtonEventHandler += (object send, EventArgs obj) =>
 			{
 				this.InputTransparent = true;
 				popup.PageClosedTaskCompletionSource.SetResult("");
 				this.InputTransparent = false;
-			});
-			content.ScanResultEventHandler += (EventHandler)((object result, EventArgs obj) =>
+			};
+			content.ScanResultEventHandler += (object result, EventArgs obj) =>
 			{
 				this.InputTransparent = true;
 				popup.PageClosedTaskCompletionSource.SetResult((string)result);
 				this.InputTransparent = false;
-			});
+			};
 
 			try
 			{
@@ -519,10 +516,10 @@ namespace IxreVo
 
 							PopupDialog<string> popup = new PopupDialog<string>(content);
 							popup.BackgroundColor = Color.Transparent;
-							content.OptionEventHandler += (EventHandler)((object str, EventArgs obj) =>
+							content.OptionEventHandler += (object str, EventArgs obj) =>
 							{
 								popup.PageClosedTaskCompletionSource.SetResult((string)str);
-							});
+							};
 							DimBackground(true);
 							if (!PopupNavigation.Instance.PopupStack.Any(x => x.Content.GetType() == typeof(OptionsView)))
 							{
@@ -576,9 +573,9 @@ namespace IxreVo
 		async Task ShowLanguageOptions()
 		{
 
-			ChangeLanguagePage signIn = new ChangeLanguagePage();
+			ChangeLanguagePage languagePage = new ChangeLanguagePage();
 
-			string result = await signIn.Language(Navigation);
+			string result = await languagePage.Language(Navigation);
 
 			if (result != Languages.Cancel)
 			{
@@ -600,9 +597,9 @@ namespace IxreVo
 		async void ShowLanguageOptions(System.Object sender, EventArgs args)
 		{
 		    
-			ChangeLanguagePage signIn = new ChangeLanguagePage();
+			ChangeLanguagePage languagePage = new ChangeLanguagePage();
 
-			string result = await signIn.Language(Navigation);
+			string result = await languagePage.Language(Navigation);
 
 			if (result != Languages.Cancel)
 			{

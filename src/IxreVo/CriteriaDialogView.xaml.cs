@@ -76,7 +76,6 @@ namespace IxreVo
             // sharing a first letter keep their declaration order.
             fullCritList = Enum.GetValues(typeof(SearchCriteria))
                       .Cast<SearchCriteria>()
-                      .Select(v => v)
                       .OrderBy(v => v.ToString()[0])
                       .ToList();
 

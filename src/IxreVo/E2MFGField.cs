@@ -41,7 +41,7 @@ namespace IxreVo
             this.ValueBackgroundColor = Color.WhiteSmoke;
             this.ValueEntry.InputTransparent = false;
             ValueEntry.BackgroundColor = this.ValueBackgroundColor;
-            ((View)this).BackgroundColor = ValueBackgroundColor;
+            BackgroundColor = ValueBackgroundColor;
             Label.BackgroundColor = this.LabelBackgroundColor;
             Label.FontName = LabelFont;
             Label.FontSize = LabelFontSize;

@@ -10,7 +10,7 @@ namespace IxreVo
         /// Hands out the field for the running platform; every platform other than Android gets the
         /// iOS field.
         /// </summary>
-        public Entry EntryData => Device.RuntimePlatform == Device.Android ? EntryAndroid : (Entry)EntryiOS;
+        public Entry EntryData => Device.RuntimePlatform == Device.Android ? EntryAndroid : EntryiOS;
 
         public EntryNoKeyboardCross()
         {

@@ -211,15 +211,15 @@ namespace IxreVo
             }
             if (ex != null)
             {
-                string id = Utilities.GetErrorInfo(ex, preamble);
+                string errorInfo = Utilities.GetErrorInfo(ex, preamble);
                 if (Application.Current.Properties.ContainsKey("errorLog"))
                 {
                     Application.Current.Properties["errorLog2"] = Application.Current.Properties["errorLog"] as string;
-                    Application.Current.Properties["errorLog"] = id;
+                    Application.Current.Properties["errorLog"] = errorInfo;
                 }
                 else
                 {
-                    Application.Current.Properties["errorLog"] = id;
+                    Application.Current.Properties["errorLog"] = errorInfo;
                 }
                 await Application.Current.SavePropertiesAsync();
             }
@@ -231,8 +231,7 @@ namespace IxreVo
 
         public void SetAdjustableImages()
         {
-            string appServiceType = appdata.GetAppName();
-            appdata.HasAdjustableImages = appAllowsAdjustableImages.Contains(appServiceType);
+            appdata.HasAdjustableImages = appAllowsAdjustableImages.Contains(appdata.GetAppName());
         }
 
         public async Task GoToConnectionInfo()
@@ -270,8 +269,8 @@ namespace IxreVo
             var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
             if (cameraStatus != PermissionStatus.Granted)
             {
-                var request = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
-                if (request[Permission.Camera] != PermissionStatus.Granted)
+                var cameraRequest = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
+                if (cameraRequest[Permission.Camera] != PermissionStatus.Granted)
                 {
                     stopOnAppearing = true;
                     appdata.NoCameraPermissions = true;
@@ -301,8 +300,8 @@ namespace IxreVo
                 var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
                 if (storageStatus != PermissionStatus.Granted)
                 {
-                    var locationRequest = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
-                    if (locationRequest[Permission.Storage] != PermissionStatus.Granted)
+                    var storageRequest = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
+                    if (storageRequest[Permission.Storage] != PermissionStatus.Granted)
                     {
                         stopOnAppearing = true;
                         appdata.LockOutOfApp = true;

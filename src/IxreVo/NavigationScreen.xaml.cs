@@ -219,7 +219,6 @@ namespace IxreVo
             AppData data = (AppData)BindingContext;
             if (Utilities.HasValueFor<string>(info, "result"))
             {
-                var sessionToken = (string)info["result"];
                 Application.Current.Properties["Server"] = data.Server.Trim();
                 Application.Current.Properties["Database"] = data.Database;
                 Application.Current.Properties["UserName"] = data.UserName.Trim();
@@ -243,7 +242,7 @@ namespace IxreVo
         public async Task<bool> EnsureLoginAndCompany()
         {
             // Set if there is a login result (for companies)
-            bool isMultipleCompanies = false;
+            bool loggedInToCompany = false;
 
             ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = true;
             Dictionary<string, object> loginResult = appdata.CurrentResult;
@@ -270,18 +269,18 @@ namespace IxreVo
                     serviceData = await LoginToCompany(serviceData, companyList[0]);
                     if (serviceData != null)
                     {
-                        isMultipleCompanies = true;
+                        loggedInToCompany = true;
                         appdata.SelectedCompany = companyList[0];
                         ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
                     }
                     else
                     {
-                        isMultipleCompanies = false;
+                        loggedInToCompany = false;
                     }
                 }
                 else
                 {
-                    isMultipleCompanies = await PickCompany(companyList);
+                    loggedInToCompany = await PickCompany(companyList);
                     ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
                     //popup select the company, then do the stuff
                 }
@@ -289,7 +288,7 @@ namespace IxreVo
             }
 
             ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
-            return isMultipleCompanies;
+            return loggedInToCompany;
         }
 
         public async Task<bool> PickCompany(List<E2ConnectionCompany> companyList)
@@ -307,8 +306,7 @@ namespace IxreVo
                 InputTransparent = false;
             };
             await PopupNavigation.Instance.PushAsync(popup);
-            var stringResult = await popup.PageClosedTask;
-            string option = stringResult;
+            string option = await popup.PageClosedTask;
             await PopupNavigation.Instance.PopAsync();
 
             E2ConnectionCompany selectedCompany = companyList.FirstOrDefault(x => x.Name == option);

@@ -107,7 +107,7 @@ namespace IxreVo {
             SearchText.VerticalOptions = LayoutOptions.FillAndExpand;
             SearchText.TextChanged += SearchText_TextChanged;
             SearchText.Completed += SearchText_Completed;
-            SearchText.Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = "SearchHereToFilter" }).ProvideValue(null);
+            SearchText.Placeholder = (string)new TranslateExtension { Text = "SearchHereToFilter" }.ProvideValue(null);
             searchGrid.Children.Add(SearchText);
 
             ClearContainer = new Frame();
@@ -202,7 +202,7 @@ namespace IxreVo {
             NoResults.Margin = new Thickness(15, 0, 15, 15);
 
             var noResultsLabel = new Label();
-            noResultsLabel.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "NoResults" }).ProvideValue(null);
+            noResultsLabel.Text = (string)new TranslateExtension { Text = "NoResults" }.ProvideValue(null);
             noResultsLabel.HorizontalOptions = LayoutOptions.Center;
             noResultsLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
             noResultsLabel.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
