@@ -52,12 +52,12 @@ namespace IxreVo
         {
             // The width of one flag is the stack's width minus its horizontal padding and the two
             // gaps between the three flags, divided by three.
-            double Adj = (LanguageStack.Width -
+            double flagWidth = (LanguageStack.Width -
                           (LanguageStack.Padding.HorizontalThickness + 2 * Flags.Spacing)) / 3;
             // Each flag's height follows its width in a fixed 95:98 ratio. For example, a 400-wide
             // stack with padding 40 and spacing 20 gives widths of (400 - 80) / 3 = 106.67 and
             // heights of about 103.4.
-            Flags.HeightRequest = Adj * 95/98;
+            Flags.HeightRequest = flagWidth * 95/98;
             CancelButton.WidthRequest = Width / 4;
         }
         void English_Clicked(object sender, EventArgs e)

@@ -188,9 +188,9 @@ namespace IxreVo
 
         private bool IsPortrait()
         {
-            var DisplayWidth = Device.Info.ScaledScreenSize.Width;
-            var DisplayHeught = Device.Info.ScaledScreenSize.Height;
-            if (DisplayWidth < DisplayHeught)
+            var displayWidth = Device.Info.ScaledScreenSize.Width;
+            var displayHeight = Device.Info.ScaledScreenSize.Height;
+            if (displayWidth < displayHeight)
                 return true;
             else
                 return false;
@@ -306,8 +306,8 @@ namespace IxreVo
                 // The rectangles are rebuilt from ResultsList on every paint.
                 Rectangles.Clear();
                 ScaledRectangles.Clear();
-                var x = ResultsList.FirstOrDefault();
-                if (x == null)
+                var firstResult = ResultsList.FirstOrDefault();
+                if (firstResult == null)
                     return;
 
                 // The preview is delivered in sensor orientation. In portrait, width and height
@@ -316,13 +316,13 @@ namespace IxreVo
                 {
                     // These write the backing fields directly, bypassing the property setters, so
                     // ScannerView's output size is not changed here.
-                    _videoDisplayHeight = x.ActualPreviewWidth;
-                    _videoDisplayWidth = x.ActualPreviewHeight;
+                    _videoDisplayHeight = firstResult.ActualPreviewWidth;
+                    _videoDisplayWidth = firstResult.ActualPreviewHeight;
                 }
                 else
                 {
-                    _videoDisplayHeight = x.ActualPreviewHeight;
-                    _videoDisplayWidth = x.ActualPreviewWidth;
+                    _videoDisplayHeight = firstResult.ActualPreviewHeight;
+                    _videoDisplayWidth = firstResult.ActualPreviewWidth;
                 }
 
 
@@ -341,9 +341,9 @@ namespace IxreVo
                 
 
                 Point middle = new Point(e.Info.Width / 2, e.Info.Height / 2); //middle of the screen
-                int currentResultIndex = -1; //the current result index
+                int closestIndex = -1; //the current result index
                 // Starts at MaxValue so the first result always becomes the current closest.
-                double lastDistance = Double.MaxValue; //distance of the current result to the middle
+                double closestDistance = Double.MaxValue; //distance of the current result to the middle
                 for (int i = 0; i < ResultsList.Count; i++) //loop through all the codes under the canvas
                 {
                     BarcodeResult result = ResultsList[i];
@@ -372,10 +372,10 @@ namespace IxreVo
                     //find the distance
                     double distance = pointTemp.Distance(middle);
                     //if the current result has a smaller distance, make it the current result
-                    if (distance < lastDistance)
+                    if (distance < closestDistance)
                     {
-                        lastDistance = distance;
-                        currentResultIndex = i;
+                        closestDistance = distance;
+                        closestIndex = i;
                     }
                     //if this is the last result, draw on the canvas
                     if (i == (ResultsList.Count - 1))
@@ -384,11 +384,11 @@ namespace IxreVo
                         if (!_highlightAllCodes)
                         {
                             //get the rect version of the result closest to the center
-                            SKRect selectedRect = ScaledRectangles[currentResultIndex];
+                            SKRect selectedRect = ScaledRectangles[closestIndex];
                             //draw the rect using the transparent green paint
                             canvas.DrawRect(selectedRect, greenPaint);
                             //let's us know what the selected index is
-                            SelectedIndex = currentResultIndex;
+                            SelectedIndex = closestIndex;
                         }
                         else //highlight all results - closest to the middle is highlighted in Green - otherwise it's red
                         {
@@ -397,7 +397,7 @@ namespace IxreVo
                                 var originalRect = Rectangles[u];
                                 var scaledRect2 = ScaledRectangles[u];
 
-                                if (u == currentResultIndex)
+                                if (u == closestIndex)
                                 {
                                     canvas.DrawRect(scaledRect2, greenPaint);
                                     SelectedIndex = u;

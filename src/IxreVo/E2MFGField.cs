@@ -70,8 +70,8 @@ namespace IxreVo
                     // bracket is stripped next.
                     Regex rx = new Regex(@"(?<=\w+\[).+\]"); 
                     Match m = rx.Match(bind.Path);
-                    var val = m.Value.Replace("]", "");
-                    GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == val);
+                    var columnKey = m.Value.Replace("]", "");
+                    GridColumn col = ((AppData)BindingContext).GridHeaders.First().Value.GridTables[0].GridColumns.Find(x => x.Key == columnKey);
                     ComboType = col.ComboType;
                 }
                 //  This is setting the ability to drop down out of the extended GridColumn you use to
@@ -153,9 +153,9 @@ namespace IxreVo
                     {
                         Regex rx = new Regex(@"(?<=\w+\[).+\]");
                         Match m = rx.Match(bind.Path);
-                        var val = m.Value.Replace("]", "");
+                        var columnKey = m.Value.Replace("]", "");
                         GridColumn col = ((AppData)BindingContext).GridHeaders["Order_Materials"]
-                            .GridTables[2].GridColumns.Find(x => x.Key == val);
+                            .GridTables[2].GridColumns.Find(x => x.Key == columnKey);
                         ComboType = col.ComboType;
                     }
                 }

@@ -181,11 +181,11 @@ namespace IxreVo
 		void Select_Clicked(System.Object sender, System.EventArgs e)
 		{
 			InputTransparent = true;
-			object temp = FilterListView.SelectedItem;
+			object selectedItem = FilterListView.SelectedItem;
 			// With nothing selected, Select does nothing and the popup stays open and awaiting.
-			if (temp != null)
+			if (selectedItem != null)
 			{
-				string filterSelected = (string)temp;
+				string filterSelected = (string)selectedItem;
 				SetFilter(filterSelected);
 			}
 			InputTransparent = false;

@@ -93,10 +93,10 @@ namespace IxreVo
 			}
 			else if (AspectRatio > 1)
 			{
-				var constError = width * (1 / AspectRatio);
-				if (constError < ContainerHeight)
+				var fittedHeight = width * (1 / AspectRatio);
+				if (fittedHeight < ContainerHeight)
 				{
-					height = constError;
+					height = fittedHeight;
 				}
 				else
 				{
@@ -110,10 +110,10 @@ namespace IxreVo
 			{
 				// Taller than wide: fit to the full container height, e.g. ratio 0.5 and height
 				// 800 gives width 400.
-				var constWidth = ContainerHeight * AspectRatio;
-				if (constWidth < width)
+				var fittedWidth = ContainerHeight * AspectRatio;
+				if (fittedWidth < width)
 				{
-					width = constWidth;
+					width = fittedWidth;
 					height = ContainerHeight;
 				}
 				else

@@ -35,15 +35,15 @@ namespace IxreVo
                 {
                     // In iOS we can't let the Permission ask twice,
                     // so we need to prompt user to Navigate to Settings and let them enable Location
-                    string title = string.Format("To use this plugin the {0} permission is required. Please go into Settings and turn on {1} for the app.", permission, permission);
-                    string message = Languages.Settings;
+                    string messageText = string.Format("To use this plugin the {0} permission is required. Please go into Settings and turn on {1} for the app.", permission, permission);
+                    string settingsButtonText = Languages.Settings;
                     string negativeButtonText = Languages.MaybeLater;
 
                     //IOS dialog
                     bool optionSelected = false;
                     // The Settings text is the confirm button and the "maybe later" text is the
                     // cancel button.
-                    MessageDialog dialog = new MessageDialog(title, negativeButtonText, message, MessageDialog.DialogType.OkayCancel);
+                    MessageDialog dialog = new MessageDialog(messageText, negativeButtonText, settingsButtonText, MessageDialog.DialogType.OkayCancel);
                     var dialogPopup = new PopupDialog<string>(dialog, false, false);
 
                     dialog.CloseButtonEventHandler += (_sender, obj) =>
@@ -94,12 +94,12 @@ namespace IxreVo
                 if (results.ContainsKey(permission) && results[permission] != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                 {
                     // Permission not Granted, we can't gelocate, let's inform this
-                    string title = string.Format("To use this plugin the {0} permission is required. Please go into Settings and turn on {1} for the app.", permission, permission);
-                    string message = Languages.Settings;
+                    string messageText = string.Format("To use this plugin the {0} permission is required. Please go into Settings and turn on {1} for the app.", permission, permission);
+                    string settingsButtonText = Languages.Settings;
                     string negativeButtonText = Languages.MaybeLater;
 
                     bool optionSelected = false;
-                    MessageDialog dialog = new MessageDialog(title, negativeButtonText, message, MessageDialog.DialogType.OkayCancel);
+                    MessageDialog dialog = new MessageDialog(messageText, negativeButtonText, settingsButtonText, MessageDialog.DialogType.OkayCancel);
                     var dialogPopup = new PopupDialog<string>(dialog, false, false);
 
                     dialog.CloseButtonEventHandler += (_sender, obj) =>

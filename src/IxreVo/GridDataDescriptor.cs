@@ -47,20 +47,20 @@ namespace IxreVo
         /// <returns></returns>
         public GridTable GetGridTable(string tableName, string gridName)
         {
-            List<GridTable> archivedGrids = new List<GridTable>();
+            List<GridTable> matchingTables = new List<GridTable>();
             foreach (GridTable table in GridTables)
             {
                 // Table names match without case; a table with a null TableName throws here.
                 if (table.TableName.Equals(tableName, StringComparison.OrdinalIgnoreCase))
                 {
-                    archivedGrids.Add(table);
+                    matchingTables.Add(table);
                 }
             }
 
 
             // Grid names are filtered only when more than one table has the name; a single match
             // is returned whatever its grid name.
-            if (archivedGrids.Count > 1)
+            if (matchingTables.Count > 1)
             {
                 // With the USEBLANK marker, only tables whose grid name is empty are kept. A null
                 // grid name differs from string.Empty, so those tables are removed.
@@ -68,22 +68,22 @@ namespace IxreVo
                 {
                     // The loop runs backwards so that RemoveAt does not shift entries that have
                     // not been checked yet.
-                    for (int i = archivedGrids.Count - 1; i >= 0; i--)
+                    for (int i = matchingTables.Count - 1; i >= 0; i--)
                     {
-                        if (archivedGrids[i].GridName != string.Empty)
+                        if (matchingTables[i].GridName != string.Empty)
                         {
-                            archivedGrids.RemoveAt(i);
+                            matchingTables.RemoveAt(i);
                         }
                     }
                 }
                 else
                 {
-                    for (int i = archivedGrids.Count - 1; i >= 0; i--)
+                    for (int i = matchingTables.Count - 1; i >= 0; i--)
                     {
                         // Otherwise only grid names equal to gridName, ignoring case, are kept.
-                        if (!string.Equals(archivedGrids[i].GridName, gridName, StringComparison.OrdinalIgnoreCase))
+                        if (!string.Equals(matchingTables[i].GridName, gridName, StringComparison.OrdinalIgnoreCase))
                         {
-                            archivedGrids.RemoveAt(i);
+                            matchingTables.RemoveAt(i);
                         }
                     }
                 }
@@ -92,11 +92,11 @@ namespace IxreVo
 
             GridTable result;
 
-            if (archivedGrids.Count == 1)
+            if (matchingTables.Count == 1)
             {
-                result = archivedGrids[0];
+                result = matchingTables[0];
             }
-            else if (archivedGrids.Count > 1)
+            else if (matchingTables.Count > 1)
             {
                 // Several tables with the same table and grid name are treated as an error, not
                 // resolved by picking one.

@@ -69,12 +69,12 @@ namespace IxreVo
             }
             this.BackgroundColor = Color.Transparent;
             Sizing();
-            ScrollView scrollTest = new ScrollView()
+            ScrollView optionsScroll = new ScrollView()
             {
                 Content = OptionsStack
             };
-            Grid.SetRow(scrollTest, 1);
-            TotalGrid.Children.Add(scrollTest);
+            Grid.SetRow(optionsScroll, 1);
+            TotalGrid.Children.Add(optionsScroll);
             OuterFrame.Content = TotalGrid;
             Content = OuterFrame;
             // Mutates the caller's list: Cancel is appended to it, so passing the same list twice
@@ -119,8 +119,7 @@ namespace IxreVo
                 title = Languages.Options;
             }
             title = Device.RuntimePlatform == "Android" ? title.ToUpper() : title;
-            var viewstack = TotalGrid.Children;
-            Label Header = new Label()
+            Label header = new Label()
             {
                 Text = title,
                 TextColor = textColor,
@@ -133,7 +132,7 @@ namespace IxreVo
                 VerticalTextAlignment = TextAlignment.Center
             };
             // The header is added without a row, so it sits in row 0.
-            viewstack.Add(Header);
+            TotalGrid.Children.Add(header);
             foreach (var option in options)
             {
                 Button tempOption = new Button()

@@ -28,22 +28,18 @@ namespace IxreVo {
 
             var requirementListLoader = new RequirementListTemplateLoader { root = this };
             templateRequirementList = new DataTemplate(requirementListLoader.LoadDataTemplate);
-            requirementListLoader.parentValues = new object[] { templateRequirementList, resources, this };
             resources.Add("templateRequirementList", templateRequirementList);
 
             var requirementListSelectedLoader = new RequirementListSelectedTemplateLoader { root = this };
             templateRequirementList_Selected = new DataTemplate(requirementListSelectedLoader.LoadDataTemplate);
-            requirementListSelectedLoader.parentValues = new object[] { templateRequirementList_Selected, resources, this };
             resources.Add("templateRequirementList_Selected", templateRequirementList_Selected);
 
             var tagNumberSearchLoader = new TagNumberSearchTemplateLoader { root = this };
             templateTagNumberSearch = new DataTemplate(tagNumberSearchLoader.LoadDataTemplate);
-            tagNumberSearchLoader.parentValues = new object[] { templateTagNumberSearch, resources, this };
             resources.Add("templateTagNumberSearch", templateTagNumberSearch);
 
             var tagNumberSearchSelectedLoader = new TagNumberSearchSelectedTemplateLoader { root = this };
             templateTagNumberSearch_Selected = new DataTemplate(tagNumberSearchSelectedLoader.LoadDataTemplate);
-            tagNumberSearchSelectedLoader.parentValues = new object[] { templateTagNumberSearch_Selected, resources, this };
             resources.Add("templateTagNumberSearch_Selected", templateTagNumberSearch_Selected);
 
             Resources = resources;

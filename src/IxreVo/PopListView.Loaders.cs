@@ -11,7 +11,6 @@ namespace IxreVo
         abstract class TemplateLoader
         {
             public PopListView root;
-            public object[] parentValues;
         }
 
         sealed class TagNumberSearchTemplateLoader : TemplateLoader

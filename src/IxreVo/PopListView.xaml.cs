@@ -37,7 +37,7 @@ namespace IxreVo
 
             Close.Clicked += Close_Clicked;
             Cancel.Clicked += Cancel_Clicked;
-            Select.Clicked += Update_Clicked;
+            Select.Clicked += Select_Clicked;
 
             AppData appData = (AppData)BindingContext;
             DataTemplate dynamicTemplate = new DataTemplate();
@@ -207,9 +207,8 @@ namespace IxreVo
             }
 
             // DataSource and ItemsSource point at the same PopupData, so SelectedIndex refers to
-            // positions in the unfiltered list. The cast fails if PopupData is not a
-            // List<MFGCustomDict>.
-            DataSource = (List<MFGCustomDict>)((AppData)BindingContext).PopupData;
+            // positions in the unfiltered list.
+            DataSource = ((AppData)BindingContext).PopupData;
             PopupList.ItemsSource = ((AppData)BindingContext).PopupData;
 
 
@@ -242,9 +241,6 @@ namespace IxreVo
         public async void Scrollbar_DragCompleted(object sender, DragThumbEventArgs e)
         {
 
-        }
-        private async void HANDLEME(object sender, EventArgs e)
-        {
         }
 
         /// <summary>
@@ -328,7 +324,7 @@ namespace IxreVo
 
             }
         }
-        private async void Update_Clicked(object sender, EventArgs e)
+        private async void Select_Clicked(object sender, EventArgs e)
         {
             // Input is blocked while the handler runs so the popup cannot be tapped again
             // meanwhile. Because the handler is called without await, it is unblocked again as

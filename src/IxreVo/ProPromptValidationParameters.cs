@@ -12,11 +12,11 @@ namespace IxreVo
         /// Options and response IDs default to null, so callers must check for null before use; the
         /// response ID map may be missing keys present in options.
         /// </summary>
-        public ProPromptValidationParameters(ProPromptType param1, List<string> param2 = null, Dictionary<string, int> param3 = null)
+        public ProPromptValidationParameters(ProPromptType proPromptType, List<string> options = null, Dictionary<string, int> responseIDs = null)
         {
-            proPromptType = param1;
-            options = param2;
-            responseIDs = param3;
+            this.proPromptType = proPromptType;
+            this.options = options;
+            this.responseIDs = responseIDs;
         }
     }
 }

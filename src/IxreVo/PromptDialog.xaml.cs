@@ -79,7 +79,7 @@ namespace IxreVo
                         // Throws KeyNotFoundException if an option label has no entry in
                         // responseIDs; every label in options needs a matching ID.
                         ResponseButtonContext bContext = new ResponseButtonContext(proPromptParameters.responseIDs[buttonLabel]);
-                        LabelButton L = new LabelButton()
+                        LabelButton optionButton = new LabelButton()
                         {
                             Text = Utilities.GetValue(OptionsMap, buttonLabel),
                             FontName = "OpenSans-Bold",
@@ -89,9 +89,9 @@ namespace IxreVo
                             WidthRequest = 1000,
 
                         };
-                        L.Clicked += ResponseClicked;
+                        optionButton.Clicked += ResponseClicked;
                         StackLayout holder = new StackLayout { HeightRequest = 1000, WidthRequest = 1000 };
-                        holder.Children.Add(L);
+                        holder.Children.Add(optionButton);
                         UserInputStack.Children.Add(holder);
                     }
                     // Width is 115 per option: 110 for the button plus 5 of spacing, so three
@@ -109,20 +109,20 @@ namespace IxreVo
                     // entryText stays null until the user types, so pressing OK on an untouched
                     // box passes null as the sender.
                     userInput.TextChanged += (s, a) => entryText =  userInput.Text;
-                    LabelButton Lb = new LabelButton() { Text = Languages.OK, FontName = "OpenSans-Bold", FontSize = 22, HeightRequest = 100, WidthRequest = 110 };
-                    Lb.Clicked += EntryClicked;
+                    LabelButton okButton = new LabelButton() { Text = Languages.OK, FontName = "OpenSans-Bold", FontSize = 22, HeightRequest = 100, WidthRequest = 110 };
+                    okButton.Clicked += EntryClicked;
                     // Pressing return on the keyboard answers the same way as the OK button.
                     userInput.Completed += EntryClicked;
                     UserInputStack.HorizontalOptions = userInput.HorizontalOptions = LayoutOptions.FillAndExpand;
                     UserInputStack.Children.Add(userInput);
-                    UserInputStack.Children.Add(Lb);
+                    UserInputStack.Children.Add(okButton);
                 }
             }
             //otherwise fire OK button to panel if its a confirmation alert without options
             else
             {
                 Close.IsVisible = true;
-                LabelButton L = new LabelButton()
+                LabelButton okButton = new LabelButton()
                 {
                     Text = Languages.OK,
                     FontName = "OpenSans-Bold",
@@ -132,8 +132,8 @@ namespace IxreVo
 
                 };
                 Close.Clicked += ReturnClicked;
-                L.Clicked += ReturnClicked;
-                UserInputStack.Children.Add(L);
+                okButton.Clicked += ReturnClicked;
+                UserInputStack.Children.Add(okButton);
 
             }
         }
@@ -142,8 +142,8 @@ namespace IxreVo
         {
             // Using the smaller side keeps the popup at three quarters of the screen width in
             // either orientation, e.g. 400 wide on an 800 by 533 screen.
-            double holder = Math.Min(Application.Current.MainPage.Height, Application.Current.MainPage.Width);
-            PopupStack.WidthRequest = (holder * 3 / 4);
+            double shorterSide = Math.Min(Application.Current.MainPage.Height, Application.Current.MainPage.Width);
+            PopupStack.WidthRequest = (shorterSide * 3 / 4);
             // Messages over 850 characters get a scroller half the page height instead of the
             // fixed 100 from the XAML.
             if (Message.Text.Length > 850) // if its big, let it be longer to match text

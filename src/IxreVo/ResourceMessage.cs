@@ -66,10 +66,10 @@ namespace IxreVo
         /// <param name="o">Message</param>
         public void Add(object o)
         {
-            Type t1 = o.GetType();
+            Type type = o.GetType();
             // The check and the switch go by full type name, so a type with a different namespace
             // or name falls through to the default case and throws.
-            if (ConcatenateNested && t1.FullName == "E2SS80.Web.Common.ResourceMessage")
+            if (ConcatenateNested && type.FullName == "E2SS80.Web.Common.ResourceMessage")
             {
                 // do nothing. skip the Token
             }
@@ -83,7 +83,7 @@ namespace IxreVo
                 tokenCount++;
             }
 
-            switch (t1.FullName)
+            switch (type.FullName)
             {
 
                 case "System.Int32":

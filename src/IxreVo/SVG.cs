@@ -10,7 +10,7 @@ using SkiaSharp.Views.Forms;
 namespace IxreVo
 {
     /// <summary>
-    /// Traditional Xamarin templated view using the SvgSkiaLibrary to associate and draw vector images 
+    /// Traditional Xamarin templated view using SkiaSharp.Extended.Svg to associate and draw vector images 
     ///     without worrying too much about inboard density and resolution of target displays
     /// </summary>
     public class SVG : ContentView
@@ -306,8 +306,8 @@ namespace IxreVo
                 //Stream Reader that loads the data from the assembly relative to the Container controlling the PCL
                 using (Stream stream = assembly.GetManifestResourceStream(SVGImageName))
                 {
-                    //Use the SkiaSVG Implementation to load the corresponding SVG file into memory and convert to
-                    // a presentation format and add the picture into the UWP interactive canvas
+                    //Use SkiaSharp.Extended.Svg's SKSvg to load the corresponding SVG file into memory and convert to
+                    // a presentation format and add the picture into the SKCanvasView
                     if (stream != null)
                     {
                         svg = new SKSvg();
@@ -340,25 +340,25 @@ namespace IxreVo
             {
                 // Height the picture would have if fitted to the width; when it overflows, fit to
                 // height instead and centre horizontally.
-                var drawenPictureHeight = pictureHeight * widthScale;
+                var fittedHeight = pictureHeight * widthScale;
 
-                if (drawenPictureHeight > containerHeight)
+                if (fittedHeight > containerHeight)
                 {
                     aspectScale = heightScale;
-                    var widthPictureHeight = pictureWidth * heightScale;
-                    var widthHalf = (containerWidth / 2f) - (widthPictureHeight / 2f);
+                    var fittedWidth = pictureWidth * heightScale;
+                    var offsetX = (containerWidth / 2f) - (fittedWidth / 2f);
 
                     // Abs keeps the offset non-negative, so the picture is shifted inward even if
                     // the difference comes out negative.
-                    widthHalf = Math.Abs(widthHalf);
-                    canvas.Translate(widthHalf, 0);
+                    offsetX = Math.Abs(offsetX);
+                    canvas.Translate(offsetX, 0);
                 }
                 else
                 {
-                    var heightHalf = (containerHeight / 2f) - (drawenPictureHeight / 2f);
+                    var offsetY = (containerHeight / 2f) - (fittedHeight / 2f);
 
-                    heightHalf = Math.Abs(heightHalf);
-                    canvas.Translate(0, heightHalf);
+                    offsetY = Math.Abs(offsetY);
+                    canvas.Translate(0, offsetY);
                 }
             }
             //Translate over to the next center of the x-line
@@ -366,23 +366,23 @@ namespace IxreVo
             {
                 // The same check with the axes swapped: fit to height first, fall back to width
                 // when the scaled width overflows.
-                var drawnPictureHeight = pictureWidth * heightScale;
+                var fittedWidth = pictureWidth * heightScale;
 
-                if (drawnPictureHeight > containerWidth)
+                if (fittedWidth > containerWidth)
                 {
                     aspectScale = widthScale;
-                    var widthPictureHeight = pictureHeight * widthScale;
-                    var widthHalf = (containerHeight / 2f) - (widthPictureHeight / 2f);
+                    var fittedHeight = pictureHeight * widthScale;
+                    var offsetY = (containerHeight / 2f) - (fittedHeight / 2f);
 
-                    widthHalf = Math.Abs(widthHalf);
-                    canvas.Translate(0, widthHalf);
+                    offsetY = Math.Abs(offsetY);
+                    canvas.Translate(0, offsetY);
                 }
                 else
                 {
-                    var heightHalf = (containerWidth / 2f) - (drawnPictureHeight / 2f);
+                    var offsetX = (containerWidth / 2f) - (fittedWidth / 2f);
 
-                    heightHalf = Math.Abs(heightHalf);
-                    canvas.Translate(heightHalf, 0);
+                    offsetX = Math.Abs(offsetX);
+                    canvas.Translate(offsetX, 0);
                 }
             }
         }

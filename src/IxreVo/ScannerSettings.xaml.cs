@@ -17,7 +17,7 @@ namespace IxreVo
         }
 
         /// <summary>
-        /// Field initializers run before the constructor body, so appdata is usable at line 30.
+        /// Field initializers run before the constructor body, so appdata can be used in the constructor.
         /// This requires the first page on the navigation stack to be a NavigationScreen.
         /// </summary>
         NavigationScreen rootPage = (NavigationScreen)Application.Current.MainPage.Navigation.NavigationStack[0];

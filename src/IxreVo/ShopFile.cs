@@ -12,10 +12,10 @@ namespace IxreVo
             {
                 // Only backslashes are treated as path separators; for "C:\\docs\\a.b.pdf" this
                 // gives "a".
-                string[] fileList = this.FileName.Split(new char[] { '\\' });
+                string[] pathParts = this.FileName.Split(new char[] { '\\' });
                 // Text after the first dot is dropped, so a name such as "part.rev2.pdf" gives
                 // "part".
-                return fileList[fileList.Length - 1].Split(new char[] { '.' })[0];
+                return pathParts[pathParts.Length - 1].Split(new char[] { '.' })[0];
             }
         }
         public string Extension

@@ -242,19 +242,15 @@ namespace IxreVo
         /// <returns></returns>
         public static bool HasValueFor<T>(this Dictionary<string, object> collection, string key)
         {
-            bool HasValue = false;
-
-            HasValue = collection.Keys.Contains(key) && collection[key] != null;
-
-            Type type = typeof(T);
+            bool hasValue = collection.Keys.Contains(key) && collection[key] != null;
 
             // For string only, a present but empty value counts as having no value.
-            if (HasValue && type == Type.GetType("System.String"))
+            if (hasValue && typeof(T) == typeof(string))
             {
-                HasValue = !string.IsNullOrEmpty((string)collection[key]);
+                hasValue = !string.IsNullOrEmpty((string)collection[key]);
             }
 
-            return HasValue;
+            return hasValue;
         }
 
         /// <summary>
