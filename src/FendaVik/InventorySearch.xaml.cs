@@ -276,8 +276,7 @@ namespace FendaVik
             // The privilege check applies only from API V1 on. Older servers skip it.
             if (Service.APIVersion >= IxreVo.MobileMfgAPIVersions.V1) // Only necessary after v0
             {
-                bool privilegesResult = await rootPage.TryCatch<bool>(Service.GetMfgInventoryAdjPrivileges<bool>);
-                if (!privilegesResult)
+                if (!await rootPage.TryCatch<bool>(Service.GetMfgInventoryAdjPrivileges<bool>))
                 {
                     await IxreVo.Utilities.ShowPromptDialog(IxreVo.Languages.Error, IxreVo.Languages.InsufficientPrivilegesToAccess + IxreVo.Languages.AppNameInventory);
                     await rootPage.GoToConnectionInfo();
@@ -625,14 +624,14 @@ namespace FendaVik
                         // A fresh page is built with FirstAppearance false and the same AppData.
                         // Its OnAppearing then skips the version check, the login and the
                         // heartbeat setup and only rewires the handlers.
-                        InventorySearch mainMenu = new InventorySearch()
+                        InventorySearch newSearchPage = new InventorySearch()
                         {
                             BindingContext = data,
                             FirstAppearance = false
                         };
                         // The new page is inserted under this one and this one is popped, so the
                         // stack depth stays the same and only the language changes.
-                        Application.Current.MainPage.Navigation.InsertPageBefore(mainMenu, this);
+                        Application.Current.MainPage.Navigation.InsertPageBefore(newSearchPage, this);
                         Application.Current.MainPage.Navigation.PopAsync();
                     });
                 });

@@ -27,11 +27,11 @@ namespace FendaVik
         private byte[] imageArray = null;
         private bool hasImage;
         private bool downloaded = false;
-        private bool firstApperance = true;
+        private bool firstAppearance = true;
         public bool pageResized = false;
         public bool cancelled = false;
         private bool shouldProcess = false;
-        private bool timeout = false;
+        private bool serverErrorReported = false;
         public ResultsPage CallingPage { get; set; } = null;
         private string[] entryList = new string[] { "AdjQuantity", "Reason", "Bin" };
         public TaskCompletionSource<byte[]> CroppedImageTask;
@@ -42,9 +42,9 @@ namespace FendaVik
             InitializeComponent();
             item = result;
             PartNum.Text = Languages.PartNum + " " + item["Part_Number"]?.ToString();
-            AdjQuantity.Validate += new E2Field.ValidateHandler(ValidateHandler);
-            Reason.Validate += new E2Field.ValidateHandler(ValidateHandler);
-            Bin.Validate += new E2Field.ValidateHandler(ValidateHandler);
+            AdjQuantity.Validate += ValidateHandler;
+            Reason.Validate += ValidateHandler;
+            Bin.Validate += ValidateHandler;
             Cancel.Clicked += Cancel_Clicked;
             Save.Clicked += Update_Clicked;
             // A read-only row keeps the fields locked and unhooks Save, so nothing can be
@@ -70,9 +70,9 @@ namespace FendaVik
         }
         private void Close_Clicked(object sender, EventArgs e)
         {
-            (this as ContentPage).InputTransparent = true;
+            InputTransparent = true;
             ActionEventHandler?.Invoke("", e);
-            (this as ContentPage).InputTransparent = false;
+            InputTransparent = false;
         }
         private async Task HandleImage(params object[] args)
         {  
@@ -87,23 +87,23 @@ namespace FendaVik
                     downloaded = true;
                 }
                 // Tap handlers are attached only when the part has an image.
-                await OnFullscreenTapped();
+                await AttachFullscreenTapHandler();
             }
         }
         /// <summary>
         /// One recognizer is shared by the image, its container and the expand button, so any of
         /// them opens the full-screen view.
         /// </summary>
-        private async Task OnFullscreenTapped()
+        private async Task AttachFullscreenTapHandler()
         {
-            TapGestureRecognizer tappedEvent = new TapGestureRecognizer();
-            tappedEvent.Tapped += async (s, a) => {
+            TapGestureRecognizer fullscreenTap = new TapGestureRecognizer();
+            fullscreenTap.Tapped += async (s, a) => {
                 await rootPage.TryCatch(TappedDelegate);
             };
-            ImageStack.GestureRecognizers.Add(tappedEvent);
-            PartImage.GestureRecognizers.Add(tappedEvent);
-            PartImage2.GestureRecognizers.Add(tappedEvent);
-            ExpandButton.GestureRecognizers.Add(tappedEvent);
+            ImageStack.GestureRecognizers.Add(fullscreenTap);
+            PartImage.GestureRecognizers.Add(fullscreenTap);
+            PartImage2.GestureRecognizers.Add(fullscreenTap);
+            ExpandButton.GestureRecognizers.Add(fullscreenTap);
         }
         /// <summary>
         /// The image is downloaded on the first tap only; a failed or empty download leaves the
@@ -116,7 +116,7 @@ namespace FendaVik
             {
                 // Input is blocked while the download runs so repeated taps do not start parallel
                 // downloads.
-                ActivityIndicator.IsVisible = ((ContentPage)this).InputTransparent = ActivityIndicator.IsRunning = true;
+                ActivityIndicator.IsVisible = InputTransparent = ActivityIndicator.IsRunning = true;
                 try
                 {
                     imageArray = await Service.DownloadRepositoryFile<byte[]>(item["Part_Number_ID"]);
@@ -125,7 +125,7 @@ namespace FendaVik
                 {
                     System.Diagnostics.Debug.WriteLine(e.StackTrace);
                 }
-                ActivityIndicator.IsVisible = ((ContentPage)this).InputTransparent = ActivityIndicator.IsRunning = false;
+                ActivityIndicator.IsVisible = InputTransparent = ActivityIndicator.IsRunning = false;
                 if (imageArray == null || imageArray.Length == 0)
                 {
                     await Utilities.ShowPromptDialog(Languages.Error, Languages.RepositoryError);
@@ -163,25 +163,25 @@ namespace FendaVik
             if (sender is CustomEntry)
             {
                 Save.Opacity = .5;
-                var b = false;
-                foreach(var s in entryList)
+                var anyChanged = false;
+                foreach(var fieldName in entryList)
                 {
-                    var i = this.FindByName<EditableField>(s);
-                    b |= i.changed;
-                    if((CustomEntry)sender != i.field)
+                    var editableField = this.FindByName<EditableField>(fieldName);
+                    anyChanged |= editableField.changed;
+                    if((CustomEntry)sender != editableField.field)
                     {
-                        i.field.IsEnabled = enabled;
+                        editableField.field.IsEnabled = enabled;
                     }
                 }
-                Save.Opacity = b ? 1 : .5;
+                Save.Opacity = anyChanged ? 1 : .5;
             }
         }
         private async Task<bool> ValidateHandler(object sender, EventArgs a)
         {
             // Fields are re-enabled after the call, whether or not validation succeeded.
-            var b = await rootPage.TryCatch(ValidateHandlerDelegate,sender,a);
+            var isValid = await rootPage.TryCatch(ValidateHandlerDelegate,sender,a);
             DisableEnableFields(sender, true);
-            return b;
+            return isValid;
         }
         private async Task<bool> ValidateHandlerDelegate(params object[] args)
         {
@@ -240,7 +240,7 @@ namespace FendaVik
             {
                 // The flag stops Update_Clicked from navigating or showing the row failure message
                 // after the exception has been handled.
-                timeout = true;
+                serverErrorReported = true;
                 throw new Exception(response.ErrorMessage);
             }
             // A validation message, or an empty grid list, counts as a failure even after prompts
@@ -276,7 +276,7 @@ namespace FendaVik
                     }
                     if (response.HasError)
                     {
-                        timeout = true;
+                        serverErrorReported = true;
                         throw new Exception(response.ErrorMessage);
                     }
                     if (response.ValidationMessage != null || (response.GridData != null && response.GridData.Count == 0))
@@ -364,8 +364,8 @@ namespace FendaVik
                 var newAnswers = new List<PromptAnswer>();
                 // First throws if the chosen text matches no response, so two responses with the
                 // same text resolve to the first of them.
-                var chosenprompt = prompt.Responses.First(x => x.ResponseText == promptResponse);
-                newAnswers.Add(new PromptAnswer(prompt.PromptID, chosenprompt.ResponseID));
+                var chosenResponse = prompt.Responses.First(x => x.ResponseText == promptResponse);
+                newAnswers.Add(new PromptAnswer(prompt.PromptID, chosenResponse.ResponseID));
                 args["promptAnswers"] = newAnswers;
                 result = await rootPage.TryCatch(requestFunction, args);
             }
@@ -408,9 +408,9 @@ namespace FendaVik
                 PartImage.IsVisible = PartImage2.IsVisible = false;
                 ExpandButton.IsVisible = false;
             }
-            if (firstApperance)
+            if (firstAppearance)
             {
-                firstApperance = false;
+                firstAppearance = false;
             }
         }
         private async void ViewLifecycleEffect_OnLoaded(object sender, EventArgs e)
@@ -428,9 +428,9 @@ namespace FendaVik
             shouldProcess = false;
             // After a server error TryCatch has reported it; the flag is cleared and input
             // unblocked for the next save.
-            if (timeout)
+            if (serverErrorReported)
             {
-                timeout = false;
+                serverErrorReported = false;
                 ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = this.InputTransparent = false;
                 return;
             }
@@ -480,9 +480,9 @@ namespace FendaVik
         }
         private void BackArrow_Clicked(object sender, EventArgs e)
         {
-            (this as ContentPage).InputTransparent = true;
+            InputTransparent = true;
             UnloadInventoryAdjustment(e);
-            (this as ContentPage).InputTransparent = false;
+            InputTransparent = false;
         }
         /// <summary>
         /// Returning true stops the system from popping the page itself, since the release call
@@ -490,9 +490,9 @@ namespace FendaVik
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            (this as ContentPage).InputTransparent = true;
+            InputTransparent = true;
             UnloadInventoryAdjustment(new EventArgs());
-            (this as ContentPage).InputTransparent = false;
+            InputTransparent = false;
             return true;
         }
     }

@@ -215,13 +215,13 @@ namespace FendaVik
         async Task ShowBinDetailsDelegate(params object[] args)
         {
             var sender = (Xamarin.Forms.Frame) args[0];
-            var contentFrame = (MFGCustomDict)sender.BindingContext;
-            selectedCard = contentFrame;
+            var tappedCard = (MFGCustomDict)sender.BindingContext;
+            selectedCard = tappedCard;
             InputTransparent = true;
             var selectedBin = selectedCard["Tag_Number"].ToString();
             // A null selectedCard after this await means the reload failed and the screen has
             // already been reset to no results.
-            await ReplaceSingleBinData(selectedBin, listView.DataSource.DisplayItems.IndexOf(contentFrame));
+            await ReplaceSingleBinData(selectedBin, listView.DataSource.DisplayItems.IndexOf(tappedCard));
             if (selectedCard == null) return;
             // The adjustment starts from the current stocking quantity, so opening the adjuster
             // with no change shows a difference of zero.
@@ -289,7 +289,7 @@ namespace FendaVik
             InputTransparent = false;
         }
 
-        public async Task LoadingMessage(ReloadingMessage message, bool fadeDirection)
+        public async Task LoadingMessage(ReloadingMessage message, bool fadeIn)
         {
             if (message == ReloadingMessage.SingleRowDataReloading)
             {
@@ -302,7 +302,7 @@ namespace FendaVik
             {
                 ReloadingLabel.Text = IxreVo.Languages.FetchingResults;
             }
-            if (fadeDirection)
+            if (fadeIn)
             {
                 this.Reloading.IsVisible = true;
                 // Fade-in is not awaited so the caller can start its work while the label appears.

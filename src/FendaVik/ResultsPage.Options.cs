@@ -71,15 +71,15 @@ namespace FendaVik
             }
             else if (option == Languages.About + " " + Languages.AppNameMfgInventory)
             {
-                AboutPage sd = new AboutPage();
-                sd.Initialize(Languages.AppNameMfgInventory, ".Assets.Common.E2Logo.svg");
-                await Application.Current.MainPage.Navigation.PushAsync(sd);
+                AboutPage aboutPage = new AboutPage();
+                aboutPage.Initialize(Languages.AppNameMfgInventory, ".Assets.Common.E2Logo.svg");
+                await Application.Current.MainPage.Navigation.PushAsync(aboutPage);
             }
             else if (option == Languages.ScannerSettings)
             {
-                ScannerSettings legacyScanner = new ScannerSettings();
-                PopupDialog<string> popup = new PopupDialog<string>(legacyScanner, false, false);
-                legacyScanner.SaveEventHandler += delegate (object send, EventArgs obj)
+                ScannerSettings scannerSettings = new ScannerSettings();
+                PopupDialog<string> popup = new PopupDialog<string>(scannerSettings, false, false);
+                scannerSettings.SaveEventHandler += delegate (object send, EventArgs obj)
                 {
                     popup.PageClosedTaskCompletionSource.SetResult("");
                 };

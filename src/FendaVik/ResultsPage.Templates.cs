@@ -21,7 +21,7 @@ namespace FendaVik
 			internal object LoadDataTemplate()
 			{
 				TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
-				tapGestureRecognizer.Tapped += new EventHandler(root.ShowBinDetails);
+				tapGestureRecognizer.Tapped += root.ShowBinDetails;
 
 				Frame frame = new Frame
 				{

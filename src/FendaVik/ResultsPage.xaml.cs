@@ -22,7 +22,7 @@ namespace FendaVik
     public partial class ResultsPage : ContentPage
     {
         #region BUILD
-        private int scrollToValue; //row value of listview you need to scroll to
+        private int scrollToRow; //row value of listview you need to scroll to
         private double toolTipHeight; //height of scrollbar tooltip, required to determine position
         private bool scrollbarToListView; //determines whether scroll bar is in control or ListView is
         private bool dragging; //determines whether dragging occured in seek bar without scrollbar reset first
@@ -66,7 +66,7 @@ namespace FendaVik
         */
 
         //constructor
-        public ResultsPage(Dictionary<string,string> searchParams, Dictionary<string,string> prevPageFiltersList, List<IxreVo.SearchCriteria> prevPageCriteria, List<IxreVo.Criterion> initialCriteria, bool scanned = false) //zparts search params and filters
+        public ResultsPage(Dictionary<string,string> searchParams, Dictionary<string,string> prevPageFiltersList, List<IxreVo.SearchCriteria> prevPageCriteria, List<IxreVo.Criterion> initialCriteria, bool scanned = false) //search params and filters
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent(); //interface
@@ -127,12 +127,9 @@ namespace FendaVik
             //run search
             if (isInitialSearch) //if initial page load search includes search from options page and finds only parts
             {
-                var op = new Object(); //used to pull in for Search button event
-                EventArgs ea = new EventArgs(); //event arg
-
                 // The first search starts here without being awaited, so the constructor returns
                 // before results arrive.
-                SearchHandler(op, ea); //initial search handler
+                SearchHandler(new object(), new EventArgs()); //initial search handler
 
                 //set entry with initial search term
                 if (!string.IsNullOrWhiteSpace(initialSearchTerm))
@@ -228,7 +225,7 @@ namespace FendaVik
             // The row is scrolled only after the fade finishes. dragging is cleared last, so a
             // late timer tick cannot act mid-drag.
             await toolTip.FadeTo(0, 250); //tt effects
-            listView.LayoutManager.ScrollToRowIndex(scrollToValue); //scroll to position
+            listView.LayoutManager.ScrollToRowIndex(scrollToRow); //scroll to position
             dragging = false; //toggle noting drag occurrance
         }
 
@@ -268,7 +265,7 @@ namespace FendaVik
                 Device.BeginInvokeOnMainThread(async () =>
                     {
                         await toolTip.FadeTo(0, 250); //tt effects
-                        listView.LayoutManager.ScrollToRowIndex(scrollToValue); //scroll to row
+                        listView.LayoutManager.ScrollToRowIndex(scrollToRow); //scroll to row
                     }
                 );
             }
@@ -319,11 +316,11 @@ namespace FendaVik
                 // and read as a percentage of the list. This assumes the full range is 0 to -100.
                 // For example, -50 over 40 cards gives 20, and -100 gives 40, which the next line
                 // clamps.
-                int value = (int)(e.Value * -1f / 100f * cards.Count); //get true scroll bar value
+                int cardIndex = (int)(e.Value * -1f / 100f * cards.Count); //get true scroll bar value
 
                 // At the very bottom of the track the index equals Count, one past the last card,
                 // so it is pulled back to Count - 1.
-                if (value > cards.Count - 1) value = cards.Count - 1; //make sure no index out of bounds error happens
+                if (cardIndex > cards.Count - 1) cardIndex = cards.Count - 1; //make sure no index out of bounds error happens
 
                 //stop effects from animation and schedule new ones
                 toolTipTimer.Stop();
@@ -335,40 +332,40 @@ namespace FendaVik
 
                 // Cards are laid out SpanCount per row and ScrollToRowIndex takes a row, so the
                 // card index is divided by the span. For example, card 7 with 2 columns is row 3.
-                scrollToValue = value / layout.SpanCount; //set position to scroll to if needed when touch is ended
+                scrollToRow = cardIndex / layout.SpanCount; //set position to scroll to if needed when touch is ended
 
                 //change tooltip UI
-                toolTipLine1.Text = (string)cards[value]["Part_Number"];
-                toolTipLine2.Text = Languages.Bin + " " + cards[value]["Material_Location_Code"];
-                toolTipLine3.Text = Languages.Quantity + " " + cards[value]["Quantity_Posted"];
-                toolTipLine4.Text = Languages.Tag + " " + cards[value]["Tag_Number"];
-                toolTipLine5.Text = value + 1 + " " + Languages.Of + " " + cards.Count +" " + Languages.Results;
+                toolTipLine1.Text = (string)cards[cardIndex]["Part_Number"];
+                toolTipLine2.Text = Languages.Bin + " " + cards[cardIndex]["Material_Location_Code"];
+                toolTipLine3.Text = Languages.Quantity + " " + cards[cardIndex]["Quantity_Posted"];
+                toolTipLine4.Text = Languages.Tag + " " + cards[cardIndex]["Tag_Number"];
+                toolTipLine5.Text = cardIndex + 1 + " " + Languages.Of + " " + cards.Count +" " + Languages.Results;
 
                 //custom height tool tip reposition
-                double numerator = scrollbar.Height-25;
+                double trackLength = scrollbar.Height-25;
                 // Fraction of the way down the track, from 0 at the top to 1 at Minimum.
-                double percentageUp = (Math.Abs((double)(e.Value / (double)scrollbar.Minimum))); //get percent of scroll away from top
+                double fractionDown = Math.Abs(e.Value / scrollbar.Minimum); //get percent of scroll away from top
                 // The top and bottom margins centre the tooltip on the thumb within the track
                 // height less 25. For example, with a height of 425, halfway down and a tooltip
                 // height of 40, each margin is 400 * 0.5 - 20 = 180.
-                double height = (numerator) * percentageUp - (toolTipHeight / 2); //get new y placmement
-                double height2 = (numerator) - (numerator) * percentageUp - (toolTipHeight / 2); //get new y placmement
+                double topMargin = trackLength * fractionDown - (toolTipHeight / 2); //get new y placmement
+                double bottomMargin = trackLength - trackLength * fractionDown - (toolTipHeight / 2); //get new y placmement
 
                 // Near the ends, a margin would go negative. It is pinned to 0, and the opposite
                 // margin takes the rest of the height, so the tooltip stays inside the track.
-                if (height < 0) //too low corrections
+                if (topMargin < 0) //too low corrections
                 {
-                    height = 0;
-                    height2 = scrollbar.Height - toolTipHeight;
+                    topMargin = 0;
+                    bottomMargin = scrollbar.Height - toolTipHeight;
                 }
 
-                if (height2 < 0) //too high corrections
+                if (bottomMargin < 0) //too high corrections
                 {
-                    height2 = 0;
-                    height = scrollbar.Height - toolTipHeight;
+                    bottomMargin = 0;
+                    topMargin = scrollbar.Height - toolTipHeight;
                 }
 
-                ((View)toolTip).Margin = new Thickness(0, height, 0, height2); //set new osition
+                toolTip.Margin = new Thickness(0, topMargin, 0, bottomMargin); //set new osition
 
                 //set up timer
                 toolTipTimer.Elapsed += ToolTipTimer_Elapsed; //set up timout for tooltip display
@@ -498,11 +495,11 @@ namespace FendaVik
             this.InputTransparent = true;
             // Only a change in the number of criteria triggers a new search. Editing a value while
             // keeping the count does not.
-            int countComparator = CriteriaLayout.Children.Count;
+            int criteriaCountBefore = CriteriaLayout.Children.Count;
 
-            CriteriaDialogView currentCriteria = new CriteriaDialogView(null, this) { BindingContext = this.BindingContext };
-            popup = new IxreVo.PopupDialog<string>(currentCriteria, false);
-            currentCriteria.ActionEventHandler += new EventHandler((str, obj) =>
+            CriteriaDialogView criteriaDialog = new CriteriaDialogView(null, this) { BindingContext = this.BindingContext };
+            popup = new IxreVo.PopupDialog<string>(criteriaDialog, false);
+            criteriaDialog.ActionEventHandler += new EventHandler((str, obj) =>
             {
                 this.InputTransparent = true;
                 // Completing this source ends the await on PageClosedTask below, which closes the
@@ -514,7 +511,7 @@ namespace FendaVik
             await popup.PageClosedTask;
             await rootPage.PopPopup();
 
-            if (CriteriaLayout.Children.Count != countComparator)
+            if (CriteriaLayout.Children.Count != criteriaCountBefore)
             { //check if different
                 await Search();
             }
