@@ -301,18 +301,18 @@ namespace FendaVik
             // In landscape the dialog is held to half the page width.
             if (this.Width > this.Height) { gridPrompt.Content.WidthRequest = this.Width / 2; }
             var popup = new PopupDialog<string>(gridPrompt);
-            gridPrompt.CloseButtonEventHandler += new EventHandler(delegate (object sender, EventArgs obj)
+            gridPrompt.CloseButtonEventHandler += delegate (object sender, EventArgs obj)
             {
                 this.InputTransparent = true;
                 popup.PageClosedTaskCompletionSource.SetResult(Languages.ResponseOptions_YES);
                 this.InputTransparent = false;
-            });
-            gridPrompt.CancelButtonEventHandler += new EventHandler(delegate (object sender, EventArgs obj)
+            };
+            gridPrompt.CancelButtonEventHandler += delegate (object sender, EventArgs obj)
             {
                 this.InputTransparent = true;
                 popup.PageClosedTaskCompletionSource.SetResult(Languages.ResponseOptions_NO);
                 this.InputTransparent = false;
-            });
+            };
             await PopupNavigation.Instance.PushAsync(popup, true);
             string promptResponse = await popup.PageClosedTask;
             await PopupNavigation.Instance.PopAsync(true);
@@ -329,18 +329,18 @@ namespace FendaVik
                 MessageDialog.DialogType.OkayCancel);
             if (this.Width > this.Height) { gridPrompt.Content.WidthRequest = this.Width / 2; }
             var popup = new PopupDialog<string>(gridPrompt);
-            gridPrompt.CloseButtonEventHandler += new EventHandler(delegate (object sender, EventArgs obj)
+            gridPrompt.CloseButtonEventHandler += delegate (object sender, EventArgs obj)
             {
                 this.InputTransparent = true;
                 popup.PageClosedTaskCompletionSource.SetResult(response0);
                 this.InputTransparent = false;
-            });
-            gridPrompt.CancelButtonEventHandler += new EventHandler(delegate (object sender, EventArgs obj)
+            };
+            gridPrompt.CancelButtonEventHandler += delegate (object sender, EventArgs obj)
             {
                 this.InputTransparent = true;
                 popup.PageClosedTaskCompletionSource.SetResult(response1);
                 this.InputTransparent = false;
-            });
+            };
             await PopupNavigation.Instance.PushAsync(popup, true);
             var promptResponse = await popup.PageClosedTask;
             await PopupNavigation.Instance.PopAsync(true);
@@ -349,12 +349,10 @@ namespace FendaVik
         public async Task<ServerResponse<T>> HandlePrompts<T>(ServerResponse<T> response, TypedRequestFunction<ServerResponse<T>> requestFunction,params object[] functionArgs)
         {
             string promptResponse = string.Empty;
-            ServerResponse<T> result = new ServerResponse<T>();
-            var args = new Dictionary<string, dynamic>();
             // The first function argument must be the validation parameter dictionary; each answer
             // is written back into it under "promptAnswers" and the request is sent again.
-            args = (Dictionary<string, dynamic>)functionArgs[0];
-            result = response;
+            var args = (Dictionary<string, dynamic>)functionArgs[0];
+            ServerResponse<T> result = response;
             // Repeats until the server stops asking, so a chain of several questions is answered
             // one at a time, each resend carrying only the answer to the latest prompt.
             while (result != null && result.HasPrompts)
@@ -460,8 +458,7 @@ namespace FendaVik
         /// </summary>
         private async Task UnloadInventoryAdjustment(EventArgs e)
         {
-            ServerResponse<MFGCustomDict> response = new ServerResponse<MFGCustomDict>();
-            response = await rootPage.TryCatch(Service.UnloadInventoryAdjustment);
+            var response = await rootPage.TryCatch(Service.UnloadInventoryAdjustment);
             if (response != null)
             {
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAsync();
@@ -473,8 +470,7 @@ namespace FendaVik
         /// </summary>
         public async void Home_Clicked(object sender, System.EventArgs e)
         {   this.InputTransparent = true;
-            ServerResponse<MFGCustomDict> response = new ServerResponse<MFGCustomDict>();
-            response = await rootPage.TryCatch(Service.UnloadInventoryAdjustment);
+            await rootPage.TryCatch(Service.UnloadInventoryAdjustment);
             await rootPage.GoToInventorySearch();
             this.InputTransparent = false;
         }

@@ -499,14 +499,14 @@ namespace FendaVik
 
             CriteriaDialogView criteriaDialog = new CriteriaDialogView(null, this) { BindingContext = this.BindingContext };
             popup = new IxreVo.PopupDialog<string>(criteriaDialog, false);
-            criteriaDialog.ActionEventHandler += new EventHandler((str, obj) =>
+            criteriaDialog.ActionEventHandler += (str, obj) =>
             {
                 this.InputTransparent = true;
                 // Completing this source ends the await on PageClosedTask below, which closes the
                 // popup.
                 popup.PageClosedTaskCompletionSource.SetResult((string)str);
                 this.InputTransparent = false;
-            });
+            };
             await PopupNavigation.Instance.PushAsync(popup);
             await popup.PageClosedTask;
             await rootPage.PopPopup();
