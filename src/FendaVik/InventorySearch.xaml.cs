@@ -187,7 +187,7 @@ namespace FendaVik
                 // set the sessionToken
                 if (this.appdata.CurrentResult != null && IxreVo.Utilities.HasValueFor<string>(this.appdata.CurrentResult, "result"))
                 {
-                    this.appdata._sessionToken = (string)this.appdata.CurrentResult["result"];
+                    this.appdata.SessionToken = (string)this.appdata.CurrentResult["result"];
                 }
                 else
                 {

@@ -49,7 +49,7 @@ namespace IxreVo
         public int ImageSize { get; set; } = 100;
 
         public string SSID { get; set; }
-        public string _sessionToken { get; set; }
+        public string SessionToken { get; set; }
         public bool allowInsecureConnection { get; set; }
         public bool HasAdjustableImages { get; set; }
         public bool NoCameraPermissions { get; set; }
@@ -84,7 +84,7 @@ namespace IxreVo
                 UserName = UserName,
                 Password = Password,
                 Terminal = Terminal,
-                SessionToken = _sessionToken
+                SessionToken = SessionToken
             };
         }
 

@@ -52,23 +52,23 @@ namespace IxreVo
             { 22, "Large" }
         };
 
-        public CardControlsView(ref CardControlsObject CardControlsObject,  SfListView ListView, GridLayout GridLayout, DynamicallyLayout function)
+        public CardControlsView(ref CardControlsObject cardControls,  SfListView sourceListView, GridLayout sourceGridLayout, DynamicallyLayout layoutCallback)
         {
             InitializeComponent();
 
-            cardControlsObject = CardControlsObject;
-            dynamicallyLayout = function;
+            cardControlsObject = cardControls;
+            dynamicallyLayout = layoutCallback;
             // Must run before any slider handler is attached, otherwise the snapshot could already
             // hold previewed values instead of the settings the popup opened with.
             originalSettings = JsonConvert.SerializeObject(cardControlsObject.cardSettings);
-            listView = ListView;
-            gridLayout = GridLayout;
+            listView = sourceListView;
+            gridLayout = sourceGridLayout;
 
             SaveOriginalOrientation();
 
             ImageSizeValue.IsVisible = appdata.HasAdjustableImages;
             ImageSizeSlider.IsVisible = appdata.HasAdjustableImages;
-            ColumnSlider.Value = GridLayout.SpanCount;
+            ColumnSlider.Value = sourceGridLayout.SpanCount;
             FontSizeSlider.Value = appdata.CardFontSize;
             ImageSizeSlider.Value = appdata.ImageSize;
             SpacingSlider.Value = appdata.CardSpacing;
@@ -79,7 +79,7 @@ namespace IxreVo
             FontSizeSlider.ValueChanging += FontSizeSlider_ValueChanging;
             ImageSizeSlider.ValueChanging += ImageSizeSlider_ValueChanging;
             SpacingSlider.ValueChanging += SpacingSlider_ValueChanging;
-            ColumnValue.Text = $"{GridLayout.SpanCount} {Languages.Columns}";
+            ColumnValue.Text = $"{sourceGridLayout.SpanCount} {Languages.Columns}";
             // Throws KeyNotFoundException unless CardFontSize is one of 10, 13, 16, 19 or 22, the
             // tick values of the font slider (10 to 22 in steps of 3).
             FontSizeValue.Text = "Font Size: [" + fontSizeNames[appdata.CardFontSize] + "]";
@@ -340,6 +340,6 @@ namespace IxreVo
 
 
         //This is how we are going to dynamically set stuff while orientation changes
-        public delegate void DynamicallyLayout(bool def = false);
+        public delegate void DynamicallyLayout(bool defaultLayout = false);
     }
 }

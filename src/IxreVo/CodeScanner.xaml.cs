@@ -166,7 +166,7 @@ namespace IxreVo
                 return;
             ((CodeScanner)bindable).VideoDisplayHeight = (int)newValue;
         });
-        public static BindableProperty HighlightProperty = BindableProperty.Create("HighlightAllCodes", typeof(bool), typeof(View), false, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
+        public static BindableProperty HighlightAllCodesProperty = BindableProperty.Create("HighlightAllCodes", typeof(bool), typeof(View), false, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
         {
             if (newValue == null)
                 return;

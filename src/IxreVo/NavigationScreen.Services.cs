@@ -31,7 +31,7 @@ namespace IxreVo
             {"E2MfgPartImage", "E2MfgPartImage.Assets.Common.ImagesLogo.svg"}
         };
 
-        public List<string> appAllowsAdjustableImages = new List<string>
+        public List<string> appsWithAdjustableImages = new List<string>
         {
             "E2 SHOP Images & Docs",
             "E2 MFG Images & Docs"
@@ -231,7 +231,7 @@ namespace IxreVo
 
         public void SetAdjustableImages()
         {
-            appdata.HasAdjustableImages = appAllowsAdjustableImages.Contains(appdata.GetAppName());
+            appdata.HasAdjustableImages = appsWithAdjustableImages.Contains(appdata.GetAppName());
         }
 
         public async Task GoToConnectionInfo()

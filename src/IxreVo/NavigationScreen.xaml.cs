@@ -201,7 +201,7 @@ namespace IxreVo
                 SaveConnectionInfo(result);
                 if (Utilities.HasValueFor<string>(result, "result"))
                 {
-                    appdata._sessionToken = (string)result["result"];
+                    appdata.SessionToken = (string)result["result"];
                     appdata.CurrentResult = result;
 
                     serviceData = appdata.GetMFGServiceManagerData();
@@ -334,7 +334,7 @@ namespace IxreVo
             {
                 if (loginToCompanyResult.ContainsKey("result") && !string.IsNullOrEmpty(loginToCompanyResult["result"]))
                 {
-                    appdata._sessionToken = loginToCompanyResult["result"];
+                    appdata.SessionToken = loginToCompanyResult["result"];
 
                     serviceData = appdata.GetMFGServiceManagerData();
                     Service.SetServiceManagerData(serviceData);

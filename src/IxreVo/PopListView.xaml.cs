@@ -71,7 +71,7 @@ namespace IxreVo
                     // PopupMetaData is read each time a cell is created, not once here, so the
                     // fields of later cells follow any change to it. Each entry becomes a "name:
                     // value" row.
-                    foreach (var data in appData.PopupMetaData)
+                    foreach (var fieldName in appData.PopupMetaData)
                     {
                         var itemStack = new StackLayout
                         {
@@ -80,32 +80,32 @@ namespace IxreVo
 
                         itemStack.HorizontalOptions = LayoutOptions.Center;
 
-                        CustomLabel labelTagHeader = new CustomLabel();
-                        labelTagHeader.Text = data + ": ";
-                        labelTagHeader.TextColor = Color.DarkSlateGray;
-                        labelTagHeader.MaxLines = 1;
-                        labelTagHeader.HorizontalOptions = LayoutOptions.Start;
-                        labelTagHeader.SetBinding(Label.FontSizeProperty, "FontSize");
-                        labelTagHeader.FontName = "Gotham-Bold";
+                        CustomLabel captionLabel = new CustomLabel();
+                        captionLabel.Text = fieldName + ": ";
+                        captionLabel.TextColor = Color.DarkSlateGray;
+                        captionLabel.MaxLines = 1;
+                        captionLabel.HorizontalOptions = LayoutOptions.Start;
+                        captionLabel.SetBinding(Label.FontSizeProperty, "FontSize");
+                        captionLabel.FontName = "Gotham-Bold";
 
-                        CustomLabel labelTagId = new CustomLabel();
-                        labelTagId.TextColor = Color.DarkSlateGray;
-                        labelTagId.MaxLines = 1;
-                        labelTagId.HorizontalOptions = LayoutOptions.Start;
-                        labelTagId.VerticalOptions = LayoutOptions.Center;
-                        labelTagId.VerticalTextAlignment = TextAlignment.Center;
+                        CustomLabel valueLabel = new CustomLabel();
+                        valueLabel.TextColor = Color.DarkSlateGray;
+                        valueLabel.MaxLines = 1;
+                        valueLabel.HorizontalOptions = LayoutOptions.Start;
+                        valueLabel.VerticalOptions = LayoutOptions.Center;
+                        valueLabel.VerticalTextAlignment = TextAlignment.Center;
                         // The small negative top margin pulls the value up so it lines up with the
                         // header text.
-                        labelTagId.Margin = new Thickness(0, -3, 0, 0);
-                        labelTagId.SetBinding(Label.FontSizeProperty, "TitleFontSize");
+                        valueLabel.Margin = new Thickness(0, -3, 0, 0);
+                        valueLabel.SetBinding(Label.FontSizeProperty, "TitleFontSize");
                         // An indexer path binds the label to the dictionary entry whose key is the
                         // field name, so each row shows that record's value.
-                        labelTagId.SetBinding(Label.TextProperty, $"[{data}]");
-                        labelTagId.FontName = "Gotham-Bold";
+                        valueLabel.SetBinding(Label.TextProperty, $"[{fieldName}]");
+                        valueLabel.FontName = "Gotham-Bold";
 
                         // Adding labels to the horizontal StackLayout
-                        itemStack.Children.Add(labelTagHeader);
-                        itemStack.Children.Add(labelTagId);
+                        itemStack.Children.Add(captionLabel);
+                        itemStack.Children.Add(valueLabel);
 
                         // Adding the horizontal StackLayout to the main vertical StackLayout
                         mainStackLayout.Children.Add(itemStack);
@@ -141,7 +141,7 @@ namespace IxreVo
                     // Create binding for Spacing property
                     mainStackLayout.SetBinding(StackLayout.SpacingProperty, "Spacing");
 
-                    foreach (var data in appData.PopupMetaData)
+                    foreach (var fieldName in appData.PopupMetaData)
                     {
                         var itemStack = new StackLayout
                         {
@@ -150,28 +150,28 @@ namespace IxreVo
 
                         itemStack.HorizontalOptions = LayoutOptions.Center;
 
-                        CustomLabel labelTagHeader = new CustomLabel();
-                        labelTagHeader.Text = data + ": ";
-                        labelTagHeader.TextColor = Color.DarkSlateGray;
-                        labelTagHeader.MaxLines = 1;
-                        labelTagHeader.HorizontalOptions = LayoutOptions.Start;
-                        labelTagHeader.SetBinding(Label.FontSizeProperty, "FontSize");
-                        labelTagHeader.FontName = "Gotham-Bold";
+                        CustomLabel captionLabel = new CustomLabel();
+                        captionLabel.Text = fieldName + ": ";
+                        captionLabel.TextColor = Color.DarkSlateGray;
+                        captionLabel.MaxLines = 1;
+                        captionLabel.HorizontalOptions = LayoutOptions.Start;
+                        captionLabel.SetBinding(Label.FontSizeProperty, "FontSize");
+                        captionLabel.FontName = "Gotham-Bold";
 
-                        CustomLabel labelTagId = new CustomLabel();
-                        labelTagId.TextColor = Color.DarkSlateGray;
-                        labelTagId.MaxLines = 1;
-                        labelTagId.HorizontalOptions = LayoutOptions.Start;
-                        labelTagId.VerticalOptions = LayoutOptions.Center;
-                        labelTagId.VerticalTextAlignment = TextAlignment.Center;
-                        labelTagId.Margin = new Thickness(0, -3, 0, 0);
-                        labelTagId.SetBinding(Label.FontSizeProperty, "TitleFontSize");
-                        labelTagId.SetBinding(Label.TextProperty, $"[{data}]");
-                        labelTagId.FontName = "Gotham-Bold";
+                        CustomLabel valueLabel = new CustomLabel();
+                        valueLabel.TextColor = Color.DarkSlateGray;
+                        valueLabel.MaxLines = 1;
+                        valueLabel.HorizontalOptions = LayoutOptions.Start;
+                        valueLabel.VerticalOptions = LayoutOptions.Center;
+                        valueLabel.VerticalTextAlignment = TextAlignment.Center;
+                        valueLabel.Margin = new Thickness(0, -3, 0, 0);
+                        valueLabel.SetBinding(Label.FontSizeProperty, "TitleFontSize");
+                        valueLabel.SetBinding(Label.TextProperty, $"[{fieldName}]");
+                        valueLabel.FontName = "Gotham-Bold";
 
                         // Adding labels to the horizontal StackLayout
-                        itemStack.Children.Add(labelTagHeader);
-                        itemStack.Children.Add(labelTagId);
+                        itemStack.Children.Add(captionLabel);
+                        itemStack.Children.Add(valueLabel);
 
                         // Adding the horizontal StackLayout to the main vertical StackLayout
                         mainStackLayout.Children.Add(itemStack);
