@@ -271,7 +271,6 @@ namespace IxreVo
                     {
                         loggedInToCompany = true;
                         appdata.SelectedCompany = companyList[0];
-                        ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
                     }
                     else
                     {
@@ -281,7 +280,6 @@ namespace IxreVo
                 else
                 {
                     loggedInToCompany = await PickCompany(companyList);
-                    ActivityIndicator.IsVisible = ActivityIndicator.IsRunning = false;
                     //popup select the company, then do the stuff
                 }
 

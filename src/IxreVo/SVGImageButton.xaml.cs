@@ -70,8 +70,7 @@ namespace IxreVo
                     if (newValue == null)
                         return;
                     var control = (SVGImageButton) bindable;
-                    control.SVGImageName = (string) newValue;
-                    control.SVG.SVGImageName = control.SVGImageName;
+                    control.SVG.SVGImageName = (string) newValue;
                     control.RedrawSVG();
 
                 });
@@ -88,8 +87,7 @@ namespace IxreVo
                     if (newValue == null)
                         return;
                     var control = (SVGImageButton) bindable;
-                    control.SVGRecolor = (string) newValue;
-                    control.SVG.Recolor = control.SVGRecolor;
+                    control.SVG.Recolor = (string) newValue;
                     control.RedrawSVG();
 
                 });
